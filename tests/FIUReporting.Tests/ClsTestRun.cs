@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using FIUReporting.Classes;
+
+namespace FIUReporting.Tests
+{
+    //Runs FunPubGenerateXml as the main window does, on a workbook of the Workbooks folder and a
+    //new output folder, and records what the run reports: each progress step and each message box,
+    //which a watcher thread closes so that the run goes on.
+    class ClsTestRun
+    {
+        public string PropPubStrOutputFolder { get; private set; }
+        public List<int> PropPubLstProgress { get; } = new List<int>();
+        public List<string> PropPubLstStatus { get; } = new List<string>();
+        public List<string> PropPubLstMessages { get; } = new List<string>();
+
+        public static ClsTestRun Generate(string Workbook, string ReportId)
+        {
+            ClsTestRun run = new ClsTestRun();
+            run.PropPubStrOutputFolder = Path.Combine(Path.GetTempPath(), "FIUReportingTests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(run.PropPubStrOutputFolder);
+            ClsReport report = new ClsReports().FunPubSelectByReportId(int.Parse(ReportId));
+            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
+            worker.ProgressChanged += (s, e) => { run.PropPubLstProgress.Add(e.ProgressPercentage); run.PropPubLstStatus.Add(e.UserState as string); };
+            bool done = false;
+            Thread watcher = new Thread(() =>
+            {
+                while (!Volatile.Read(ref done))
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().ToArray().Where(f => f.GetType().Name == "MessageBoxForm"))
+                    {
+                        lock (run.PropPubLstMessages)
+                        {
+                            run.PropPubLstMessages.Add(FunPubMessageText(box));
+                        }
+                        box.Invoke(new Action(box.Close));
+                    }
+                    Thread.Sleep(50);
+                }
+            });
+            watcher.IsBackground = true;
+            watcher.Start();
+            try
+            {
+                new ClsGenerateXml().FunPubGenerateXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Workbook), run.PropPubStrOutputFolder, ReportId, report.PropPubStrXSDFile, report.PropPubStrXSLTFile, worker);
+            }
+            finally
+            {
+                Volatile.Write(ref done, true);
+                watcher.Join();
+            }
+            return run;
+        }
+
+        //The text of a message box: Mono's message box form keeps it in a private field
+        private static string FunPubMessageText(Form Box)
+        {
+            return (string)Box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Box);
+        }
+
+        //The files the run left in the output folder, by name
+        public string[] FunPubFiles()
+        {
+            return Directory.GetFiles(PropPubStrOutputFolder, "*", SearchOption.AllDirectories).Select(f => f.Substring(PropPubStrOutputFolder.Length + 1)).OrderBy(f => f).ToArray();
+        }
+
+        public string FunPubRead(string FileName)
+        {
+            return File.ReadAllText(Path.Combine(PropPubStrOutputFolder, FileName));
+        }
+    }
+}
