@@ -1376,7 +1376,7 @@ namespace FIUReporting.Classes
                             {
                                 aRangeSchemaErr.Value2 = "CRFBAT";
                                 aRangeSchemaErr1.Value2 = "ReasonOfRevision(F)";
-                                aRangeSchemaErr2.Value2 = "2";
+                                aRangeSchemaErr2.Value2 = "26";
                             }
                             else if (eRef.Name.LocalName == "POEmail")
                             {
