@@ -5,11 +5,12 @@ namespace FIUReporting.Classes
 {
     class ClsCommon
     {
-        //Method is used to run a query on the client workbook through the OLE DB provider for Excel.
+        //Method is used to run a query on the client workbook through the OLE DB provider for Excel,
+        //registered in App.config under the provider's name.
         //HDR=Yes takes the first row of the range as column names, IMEX=1 reads every value as text.
         public DataTable FunPubDTQueryOnExcel(string ExcelPath, string Query)
         {
-            DbProviderFactory factory = DbProviderFactories.GetFactory("System.Data.OleDb");
+            DbProviderFactory factory = DbProviderFactories.GetFactory("Microsoft.ACE.OLEDB.12.0");
             DataTable dtResult = new DataTable();
             using (DbConnection con = factory.CreateConnection())
             {
