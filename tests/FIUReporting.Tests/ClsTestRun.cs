@@ -7,6 +7,11 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using FIUReporting.Classes;
+using Xunit;
+
+// The runs share the program's static state (ClsValidateXml's error list) and the message boxes,
+// so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace FIUReporting.Tests
 {
@@ -48,7 +53,7 @@ namespace FIUReporting.Tests
             watcher.Start();
             try
             {
-                new ClsGenerateXml().FunPubGenerateXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Workbook), run.PropPubStrOutputFolder, ReportId, report.PropPubStrXSDFile, report.PropPubStrXSLTFile, worker);
+                new ClsGenerateXml().FunPubGenerateXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Workbooks", Workbook), run.PropPubStrOutputFolder, ReportId, report.PropPubStrXSDFile, report.PropPubStrXSLTFile, worker);
             }
             finally
             {
