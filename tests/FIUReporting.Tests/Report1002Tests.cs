@@ -1,0 +1,140 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml;
+using System.Xml.Linq;
+using FIUReporting.Resources;
+using Xunit;
+
+namespace FIUReporting.Tests
+{
+    //Report 1002 (STR) run end to end on the ARF workbooks made by Workbooks/make_arf_workbooks.py.
+    //Each test also checks the whole list of files left, so no temporary copy may stay (job 4).
+    public class Report1002Tests
+    {
+        //STR_ARF_<FIUREID>_<month>: ARFBAT!F7 and F21 of the workbooks
+        private const string Name = "STR_ARF_BAXYZ12345_04";
+
+        //The cells of each data row of an error list
+        private static string[][] FunPriRows(string Html)
+        {
+            return Regex.Matches(Html, "<tr>(.*?)</tr>").Cast<Match>()
+                .Select(r => Regex.Matches(r.Groups[1].Value, "<td>(.*?)</td>").Cast<Match>().Select(c => c.Groups[1].Value).ToArray())
+                .Where(r => r.Length > 0).ToArray();
+        }
+
+        //The list of a failed step and its copy in ErrorFiles, which must hold the same text
+        private static string FunPriErrorList(ClsTestRun Run, string Kind, params string[] OtherFiles)
+        {
+            string[] files = Run.FunPubFiles();
+            string backup = files.Single(f => Regex.IsMatch(f, @"^ErrorFiles/STR_ARF_" + Kind + @"_Errors_\d\d-\d\d-\d{4} \d\d\.\d\d\.\d\d\.html$"));
+            Assert.Equal(OtherFiles.Concat(new[] { backup, Name + "_" + Kind + "_Errors.html" }).OrderBy(f => f), files);
+            string list = Run.FunPubRead(Name + "_" + Kind + "_Errors.html");
+            Assert.Equal(list, Run.FunPubRead(backup));
+            return list;
+        }
+
+        //Job 1: a valid XML named after FIUREID and month, in schema order, without blank optional
+        //elements, one to three AlertIndicator per report, and no DQR list
+        [Fact]
+        public void GoodWorkbookGivesValidXml()
+        {
+            ClsTestRun run = ClsTestRun.Generate("ARF_Good.xlsx", "1002");
+
+            Assert.Equal(new[] { 35, 70, 80, 100 }, run.PropPubLstProgress);
+            Assert.Equal(new[] { ResFrmCreateXml.KeyValSuccessStatus, ResFrmCreateXml.XmlFileCreateSuccess, ResFrmCreateXml.SchemaValSuccessStatus, ResFrmCreateXml.DataQualityValSuccessStatus }, run.PropPubLstStatus);
+            Assert.Equal(new[] { ResFrmCreateXml.HashXmlFileCreateSuccess }, run.PropPubLstMessages);
+            Assert.Equal(new[] { Name + ".xml" }, run.FunPubFiles());
+
+            //Without a handler any schema error throws; the sequences also check the child order.
+            XmlReaderSettings settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
+            settings.Schemas.Add(null, Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Reports", "1002", "STR.xsd"));
+            using (XmlReader reader = XmlReader.Create(Path.Combine(run.PropPubStrOutputFolder, Name + ".xml"), settings))
+            {
+                while (reader.Read()) ;
+            }
+            XDocument xml = XDocument.Load(Path.Combine(run.PropPubStrOutputFolder, Name + ".xml"));
+            Assert.Empty(xml.Descendants().Where(e => !e.HasElements && e.Value.Trim() == ""));
+            Assert.Equal(new[] { "Telephone", "Mobile" }, xml.Root.Element("POPhone").Elements().Select(e => e.Name.LocalName));
+            Assert.Equal(new[] { "TY01 TY02 TY05", "TY03" }, xml.Root.Elements("Report").Select(r => string.Join(" ", r.Element("SuspicionDetails").Elements("AlertIndicator").Select(a => a.Value))));
+            Assert.Equal(new[] { "Individual", "Individual", "LegalPerson" }, xml.Descendants("PersonDetails").Select(p => p.Elements().First(e => e.HasElements).Name.LocalName));
+            Assert.Equal(1, xml.Descendants("SecondAddress").Count());
+        }
+
+        //Job 2: a fault on a leaf of each kind of record, each mapped to sheet, column and row
+        [Fact]
+        public void SchemaFaultsPointAtArfCells()
+        {
+            ClsTestRun run = ClsTestRun.Generate("ARF_SchemaErrors.xlsx", "1002");
+
+            Assert.Equal(new[] { 35, 70, 100 }, run.PropPubLstProgress);
+            Assert.Equal(ResFrmCreateXml.SchemaValFailStatus, run.PropPubLstStatus.Last());
+            Assert.Empty(run.PropPubLstMessages);
+            string list = FunPriErrorList(run, "Schema", Name + ".xml");
+            Assert.Equal(new[]
+            {
+                "ARFBAT POEmail(F) 18", "ARFBRC PinCode(H) 6", "ARFTRN DebitCredit(H) 7", "ARFINP DateOfBirth(H) 6",
+                "ARFRPT PriorityRating(R) 7", "ARFACC AccountType(E) 7", "ARFLPE City(L) 6"
+            }, FunPriRows(list).Select(r => string.Join(" ", r.Skip(2))));
+        }
+
+        //Job 3: the leaf rules and the six rules whose messages the program maps, each to its cell
+        [Fact]
+        public void DataQualityFaultsPointAtArfCells()
+        {
+            ClsTestRun run = ClsTestRun.Generate("ARF_DqrErrors.xlsx", "1002");
+
+            Assert.Equal(new[] { 35, 70, 80, 100 }, run.PropPubLstProgress);
+            Assert.Equal(ResFrmCreateXml.DataQualityValFailStatus, run.PropPubLstStatus.Last());
+            Assert.Equal(new[] { ResFrmCreateXml.HashXmlFileCreateSuccess }, run.PropPubLstMessages);
+            string list = FunPriErrorList(run, "DQR", Name + ".xml");
+            Assert.Equal(new[]
+            {
+                "ARFBAT BatchDate(F) 20", "ARFBRC PinCode(H) 6", "ARFINP PAN(I) 6", "ARFINP RelationFlag(G) 6",
+                "ARFACC CumulativeCreditTurnover(K) 6", "ARFACC CumulativeDebitTurnover(L) 6",
+                "ARFACC CumulativeCashDepositTurnover(M) 6", "ARFACC CumulativeCashWithdrawalTurnover(N) 6",
+                "ARFRPT LEAInformed(P) 7", "ARFACC BranchRefNum(C) 7", "ARFTRN AccountNumber(D) 8", "ARFLPE RelationFlag(G) 6"
+            }, FunPriRows(list).Select(r => string.Join(" ", r.Skip(4))));
+            Assert.All(FunPriRows(list), r => Assert.Equal(new[] { "Error", "Data quality" }, r.Skip(1).Take(2)));
+        }
+
+        //Issue 3: '<' in GroundsOfSuspicion or '>' in DetailsOfInvestigations stops the run before
+        //any file is written
+        [Theory]
+        [InlineData("ARF_LessThan.xlsx", "'<' is Not allowed in GroundsOfSuspicion column-Sheet:ARFRPT,Position:N7")]
+        [InlineData("ARF_GreaterThan.xlsx", "'>' is Not allowed in DetailsOfInvestigations column-Sheet:ARFRPT,Position:O7")]
+        public void LessOrGreaterThanStopsTheRun(string Workbook, string Message)
+        {
+            ClsTestRun run = ClsTestRun.Generate(Workbook, "1002");
+
+            Assert.Equal(new[] { Message }, run.PropPubLstMessages);
+            Assert.Equal(new[] { "Special Characters('<','>') are not valid according to FIU rules." }, run.PropPubLstStatus);
+            Assert.Empty(run.FunPubFiles());
+        }
+
+        //Issue 4: a workbook whose report type is not STR is refused and nothing is written
+        [Fact]
+        public void OtherReportTypeIsRefused()
+        {
+            ClsTestRun run = ClsTestRun.Generate("ARF_WrongType.xlsx", "1002");
+
+            Assert.Equal(new[] { ResFrmCreateXml.ValExcelReportType }, run.PropPubLstStatus);
+            Assert.Empty(run.PropPubLstMessages);
+            Assert.Empty(run.FunPubFiles());
+        }
+
+        //Issue 4: each result of KEY0 other than TRUE is one row of the key list, and no XML is made
+        [Fact]
+        public void KeyFailuresAreListed()
+        {
+            ClsTestRun run = ClsTestRun.Generate("ARF_KeyErrors.xlsx", "1002");
+
+            Assert.Equal(new[] { ResFrmCreateXml.KeyValFailStatus }, run.PropPubLstStatus);
+            Assert.Equal(new[]
+            {
+                "KEY01 ARFRPT Every report has a ReportSerialNum FALSE",
+                "KEY02 ARFACC Every account belongs to a report of ARFRPT FALSE"
+            }, FunPriRows(FunPriErrorList(run, "Key")).Select(r => string.Join(" ", r)));
+        }
+    }
+}
