@@ -25,10 +25,10 @@ namespace FIUReporting.Tests
         public List<string> PropPubLstStatus { get; } = new List<string>();
         public List<string> PropPubLstMessages { get; } = new List<string>();
 
-        public static ClsTestRun Generate(string Workbook, string ReportId)
+        public static ClsTestRun Generate(string Workbook, string ReportId, string OutputFolder = null)
         {
             ClsTestRun run = new ClsTestRun();
-            run.PropPubStrOutputFolder = Path.Combine(Path.GetTempPath(), "FIUReportingTests", Guid.NewGuid().ToString("N"));
+            run.PropPubStrOutputFolder = OutputFolder ?? Path.Combine(Path.GetTempPath(), "FIUReportingTests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(run.PropPubStrOutputFolder);
             ClsReport report = new ClsReports().FunPubSelectByReportId(int.Parse(ReportId));
             BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };

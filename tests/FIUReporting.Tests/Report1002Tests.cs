@@ -123,7 +123,8 @@ namespace FIUReporting.Tests
             Assert.Empty(run.FunPubFiles());
         }
 
-        //Issue 4: each result of KEY0 other than TRUE is one row of the key list, and no XML is made
+        //Issue 4: each result of KEY0 other than TRUE is one row of the key list, and no XML is made;
+        //a passing run removes that list
         [Fact]
         public void KeyFailuresAreListed()
         {
@@ -135,6 +136,12 @@ namespace FIUReporting.Tests
                 "KEY01 ARFRPT Every report has a ReportSerialNum FALSE",
                 "KEY02 ARFACC Every account belongs to a report of ARFRPT FALSE"
             }, FunPriRows(FunPriErrorList(run, "Key")).Select(r => string.Join(" ", r)));
+
+            //A later run whose key rules pass removes the stale list; its backup stays
+            ClsTestRun rerun = ClsTestRun.Generate("ARF_Good.xlsx", "1002", run.PropPubStrOutputFolder);
+            Assert.Equal(ResFrmCreateXml.KeyValSuccessStatus, rerun.PropPubLstStatus.First());
+            Assert.DoesNotContain(Name + "_Key_Errors.html", rerun.FunPubFiles());
+            Assert.Contains(Name + ".xml", rerun.FunPubFiles());
         }
     }
 }
