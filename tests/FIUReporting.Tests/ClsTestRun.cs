@@ -4,8 +4,11 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
+using System.Xml.Linq;
 using FIUReporting.Classes;
 using Xunit;
 
@@ -78,6 +81,40 @@ namespace FIUReporting.Tests
         public string FunPubRead(string FileName)
         {
             return File.ReadAllText(Path.Combine(PropPubStrOutputFolder, FileName));
+        }
+
+        //The error list <Name>_<Kind>_Errors.html of a failed step, after checking that the run left
+        //it, its copy in ErrorFiles with the same text, the other files named and nothing else
+        public string FunPubErrorList(string Name, string Kind, params string[] OtherFiles)
+        {
+            string[] files = FunPubFiles();
+            string copyName = string.Join("_", Name.Split('_').Take(2));
+            string backup = files.Single(f => Regex.IsMatch(f, "^ErrorFiles/" + copyName + "_" + Kind + @"_Errors_\d\d-\d\d-\d{4} \d\d\.\d\d\.\d\d\.html$"));
+            Assert.Equal(OtherFiles.Concat(new[] { backup, Name + "_" + Kind + "_Errors.html" }).OrderBy(f => f), files);
+            string list = FunPubRead(Name + "_" + Kind + "_Errors.html");
+            Assert.Equal(list, FunPubRead(backup));
+            return list;
+        }
+
+        //The data cells of each row of an error list
+        public static string[][] FunPubRows(string Html)
+        {
+            return Regex.Matches(Html, "<tr>(.*?)</tr>").Cast<Match>()
+                .Select(r => Regex.Matches(r.Groups[1].Value, "<td>(.*?)</td>").Cast<Match>().Select(c => c.Groups[1].Value).ToArray())
+                .Where(r => r.Length > 0).ToArray();
+        }
+
+        //The XML <Name>.xml of the run, after checking it against the report's XSD: without a
+        //handler any schema error throws, and the sequences also check the child order
+        public XDocument FunPubValidXml(string Name, string ReportId, string XsdFile)
+        {
+            XmlReaderSettings settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
+            settings.Schemas.Add(null, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Reports", ReportId, XsdFile));
+            using (XmlReader reader = XmlReader.Create(Path.Combine(PropPubStrOutputFolder, Name + ".xml"), settings))
+            {
+                while (reader.Read()) ;
+            }
+            return XDocument.Load(Path.Combine(PropPubStrOutputFolder, Name + ".xml"));
         }
     }
 }

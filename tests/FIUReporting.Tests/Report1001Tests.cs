@@ -1,9 +1,5 @@
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
-using System.Xml;
 using System.Xml.Linq;
-using System.Xml.Schema;
 using FIUReporting.Resources;
 using Xunit;
 
@@ -14,14 +10,6 @@ namespace FIUReporting.Tests
     public class Report1001Tests
     {
         private const string Name = "CCR_CRF_BACOS00001_04";
-
-        //The data cells of each row of an error list
-        private static string[][] FunPriRows(string Html)
-        {
-            return Regex.Matches(Html, "<tr>(.*?)</tr>").Cast<Match>()
-                .Select(r => Regex.Matches(r.Groups[1].Value, "<td>(.*?)</td>").Cast<Match>().Select(c => c.Groups[1].Value).ToArray())
-                .Where(r => r.Length > 0).ToArray();
-        }
 
         //Job 1: two reports with their branches and six notes give a valid XML, the blank optional
         //elements removed, and no DQR list stays
@@ -34,14 +22,7 @@ namespace FIUReporting.Tests
             Assert.Equal(new[] { ResFrmCreateXml.HashXmlFileCreateSuccess }, run.PropPubLstMessages);
             Assert.Equal(new[] { Name + ".xml" }, run.FunPubFiles());
 
-            //Without a handler any schema error throws; the sequences also check the child order.
-            XmlReaderSettings settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
-            settings.Schemas.Add(null, Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Reports", "1001", "CCR.xsd"));
-            using (XmlReader reader = XmlReader.Create(Path.Combine(run.PropPubStrOutputFolder, Name + ".xml"), settings))
-            {
-                while (reader.Read()) ;
-            }
-            XDocument xml = XDocument.Load(Path.Combine(run.PropPubStrOutputFolder, Name + ".xml"));
+            XDocument xml = run.FunPubValidXml(Name, "1001", "CCR.xsd");
             Assert.Equal(new[] { 4, 2 }, xml.Root.Elements("Report").Select(r => r.Elements("TransactionDetails").Count()).ToArray());
             Assert.Equal(new[] { "BR0001", "BR0002" }, xml.Descendants("BranchRefNum").Select(e => e.Value).ToArray());
             Assert.Equal(new[] { "Telephone" }, xml.Root.Element("POPhone").Elements().Select(e => e.Name.LocalName).ToArray());
@@ -59,17 +40,13 @@ namespace FIUReporting.Tests
 
             Assert.Equal(ResFrmCreateXml.SchemaValFailStatus, run.PropPubLstStatus.Last());
             Assert.Empty(run.PropPubLstMessages);
-            string[] files = run.FunPubFiles();
-            Assert.Equal(3, files.Length);
-            string backup = files.Single(f => Regex.IsMatch(f, @"^ErrorFiles/CCR_CRF_Schema_Errors_[0-9.\- ]+\.html$"));
-            string list = run.FunPubRead(Name + "_Schema_Errors.html");
-            Assert.Equal(list, run.FunPubRead(backup));
+            string list = run.FunPubErrorList(Name, "Schema", Name + ".xml");
             Assert.Equal(new[]
             {
                 "CRFBAT ReportingEntityName(F) 4", "CRFBAT PinCode(F) 13", "CRFBAT ReasonOfRevision(F) 26",
                 "CRFBRC BranchName(D) 6", "CRFTRN Denomination(E) 9",
                 "CRFRPT ReportSerialNum(B) 7", "CRFRPT PoliceInformed(E) 7", "CRFBRC PinCode(H) 7"
-            }, FunPriRows(list).Select(r => string.Join(" ", r.Skip(2))).ToArray());
+            }, ClsTestRun.FunPubRows(list).Select(r => string.Join(" ", r.Skip(2))).ToArray());
         }
 
         //Job 3: one finding of each rule of CCR.xslt, each mapped to its CRF cell
@@ -81,11 +58,7 @@ namespace FIUReporting.Tests
             Assert.Equal(ResFrmCreateXml.DataQualityValFailStatus, run.PropPubLstStatus.Last());
             Assert.Equal(new[] { ResFrmCreateXml.HashXmlFileCreateSuccess }, run.PropPubLstMessages);
             string name = "CCR_CRF_BACOS00001_02";
-            string[] files = run.FunPubFiles();
-            Assert.Equal(3, files.Length);
-            string backup = files.Single(f => Regex.IsMatch(f, @"^ErrorFiles/CCR_CRF_DQR_Errors_[0-9.\- ]+\.html$"));
-            string list = run.FunPubRead(name + "_DQR_Errors.html");
-            Assert.Equal(list, run.FunPubRead(backup));
+            string list = run.FunPubErrorList(name, "DQR", name + ".xml");
             Assert.Equal(new[]
             {
                 "Batch date should not be later than today CRFBAT BatchDate(F) 20",
@@ -94,7 +67,7 @@ namespace FIUReporting.Tests
                 "Total value should equal the sum of the denominations of the notes listed CRFRPT TotalValue(D) 7",
                 "The branch should be in India (country code IN) CRFBRC CountryCode(I) 7",
                 "Detection date should not be later than today CRFTRN DetectionDate(C) 11"
-            }, FunPriRows(list).Select(r => string.Join(" ", r.Skip(3))).ToArray());
+            }, ClsTestRun.FunPubRows(list).Select(r => string.Join(" ", r.Skip(3))).ToArray());
         }
     }
 }

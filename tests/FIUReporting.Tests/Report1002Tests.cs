@@ -1,7 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
-using System.Xml;
 using System.Xml.Linq;
 using FIUReporting.Resources;
 using Xunit;
@@ -15,25 +12,6 @@ namespace FIUReporting.Tests
         //STR_ARF_<FIUREID>_<month>: ARFBAT!F7 and F21 of the workbooks
         private const string Name = "STR_ARF_BAXYZ12345_04";
 
-        //The cells of each data row of an error list
-        private static string[][] FunPriRows(string Html)
-        {
-            return Regex.Matches(Html, "<tr>(.*?)</tr>").Cast<Match>()
-                .Select(r => Regex.Matches(r.Groups[1].Value, "<td>(.*?)</td>").Cast<Match>().Select(c => c.Groups[1].Value).ToArray())
-                .Where(r => r.Length > 0).ToArray();
-        }
-
-        //The list of a failed step and its copy in ErrorFiles, which must hold the same text
-        private static string FunPriErrorList(ClsTestRun Run, string Kind, params string[] OtherFiles)
-        {
-            string[] files = Run.FunPubFiles();
-            string backup = files.Single(f => Regex.IsMatch(f, @"^ErrorFiles/STR_ARF_" + Kind + @"_Errors_\d\d-\d\d-\d{4} \d\d\.\d\d\.\d\d\.html$"));
-            Assert.Equal(OtherFiles.Concat(new[] { backup, Name + "_" + Kind + "_Errors.html" }).OrderBy(f => f), files);
-            string list = Run.FunPubRead(Name + "_" + Kind + "_Errors.html");
-            Assert.Equal(list, Run.FunPubRead(backup));
-            return list;
-        }
-
         //Job 1: a valid XML named after FIUREID and month, in schema order, without blank optional
         //elements, one to three AlertIndicator per report, and no DQR list
         [Fact]
@@ -46,14 +24,7 @@ namespace FIUReporting.Tests
             Assert.Equal(new[] { ResFrmCreateXml.HashXmlFileCreateSuccess }, run.PropPubLstMessages);
             Assert.Equal(new[] { Name + ".xml" }, run.FunPubFiles());
 
-            //Without a handler any schema error throws; the sequences also check the child order.
-            XmlReaderSettings settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
-            settings.Schemas.Add(null, Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Reports", "1002", "STR.xsd"));
-            using (XmlReader reader = XmlReader.Create(Path.Combine(run.PropPubStrOutputFolder, Name + ".xml"), settings))
-            {
-                while (reader.Read()) ;
-            }
-            XDocument xml = XDocument.Load(Path.Combine(run.PropPubStrOutputFolder, Name + ".xml"));
+            XDocument xml = run.FunPubValidXml(Name, "1002", "STR.xsd");
             Assert.Empty(xml.Descendants().Where(e => !e.HasElements && e.Value.Trim() == ""));
             Assert.Equal(new[] { "Telephone", "Mobile" }, xml.Root.Element("POPhone").Elements().Select(e => e.Name.LocalName));
             Assert.Equal(new[] { "TY01 TY02 TY05", "TY03" }, xml.Root.Elements("Report").Select(r => string.Join(" ", r.Element("SuspicionDetails").Elements("AlertIndicator").Select(a => a.Value))));
@@ -70,12 +41,12 @@ namespace FIUReporting.Tests
             Assert.Equal(new[] { 35, 70, 100 }, run.PropPubLstProgress);
             Assert.Equal(ResFrmCreateXml.SchemaValFailStatus, run.PropPubLstStatus.Last());
             Assert.Empty(run.PropPubLstMessages);
-            string list = FunPriErrorList(run, "Schema", Name + ".xml");
+            string list = run.FunPubErrorList(Name, "Schema", Name + ".xml");
             Assert.Equal(new[]
             {
                 "ARFBAT POEmail(F) 18", "ARFBRC PinCode(H) 6", "ARFTRN DebitCredit(H) 7", "ARFINP DateOfBirth(H) 6",
                 "ARFRPT PriorityRating(R) 7", "ARFACC AccountType(E) 7", "ARFLPE City(L) 6"
-            }, FunPriRows(list).Select(r => string.Join(" ", r.Skip(2))));
+            }, ClsTestRun.FunPubRows(list).Select(r => string.Join(" ", r.Skip(2))));
         }
 
         //Job 3: the leaf rules and the six rules whose messages the program maps, each to its cell
@@ -87,15 +58,15 @@ namespace FIUReporting.Tests
             Assert.Equal(new[] { 35, 70, 80, 100 }, run.PropPubLstProgress);
             Assert.Equal(ResFrmCreateXml.DataQualityValFailStatus, run.PropPubLstStatus.Last());
             Assert.Equal(new[] { ResFrmCreateXml.HashXmlFileCreateSuccess }, run.PropPubLstMessages);
-            string list = FunPriErrorList(run, "DQR", Name + ".xml");
+            string list = run.FunPubErrorList(Name, "DQR", Name + ".xml");
             Assert.Equal(new[]
             {
                 "ARFBAT BatchDate(F) 20", "ARFBRC PinCode(H) 6", "ARFINP PAN(I) 6", "ARFINP RelationFlag(G) 6",
                 "ARFACC CumulativeCreditTurnover(K) 6", "ARFACC CumulativeDebitTurnover(L) 6",
                 "ARFACC CumulativeCashDepositTurnover(M) 6", "ARFACC CumulativeCashWithdrawalTurnover(N) 6",
                 "ARFRPT LEAInformed(P) 7", "ARFACC BranchRefNum(C) 7", "ARFTRN AccountNumber(D) 8", "ARFLPE RelationFlag(G) 6"
-            }, FunPriRows(list).Select(r => string.Join(" ", r.Skip(4))));
-            Assert.All(FunPriRows(list), r => Assert.Equal(new[] { "Error", "Data quality" }, r.Skip(1).Take(2)));
+            }, ClsTestRun.FunPubRows(list).Select(r => string.Join(" ", r.Skip(4))));
+            Assert.All(ClsTestRun.FunPubRows(list), r => Assert.Equal(new[] { "Error", "Data quality" }, r.Skip(1).Take(2)));
         }
 
         //Issue 3: '<' in GroundsOfSuspicion or '>' in DetailsOfInvestigations stops the run before
@@ -135,7 +106,7 @@ namespace FIUReporting.Tests
             {
                 "KEY01 ARFRPT Every report has a ReportSerialNum FALSE",
                 "KEY02 ARFACC Every account belongs to a report of ARFRPT FALSE"
-            }, FunPriRows(FunPriErrorList(run, "Key")).Select(r => string.Join(" ", r)));
+            }, ClsTestRun.FunPubRows(run.FunPubErrorList(Name, "Key")).Select(r => string.Join(" ", r)));
 
             //A later run whose key rules pass removes the stale list; its backup stays
             ClsTestRun rerun = ClsTestRun.Generate("ARF_Good.xlsx", "1002", run.PropPubStrOutputFolder);
