@@ -45,7 +45,7 @@ namespace FIUReporting.Tests
                     {
                         lock (run.PropPubLstMessages)
                         {
-                            run.PropPubLstMessages.Add(FunPubMessageText(box));
+                            run.PropPubLstMessages.Add(FunPriMessageText(box));
                         }
                         box.Invoke(new Action(box.Close));
                     }
@@ -67,7 +67,7 @@ namespace FIUReporting.Tests
         }
 
         //The text of a message box: Mono's message box form keeps it in a private field
-        private static string FunPubMessageText(Form Box)
+        private static string FunPriMessageText(Form Box)
         {
             return (string)Box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Box);
         }
