@@ -445,8 +445,8 @@ namespace FIUReporting.Classes
             // so it only works on the workbook opened from their temporary file.
             Worksheet sheet = book.Sheets["New Microsoft Office Excel 97-2"] as Worksheet;
             // Rows are read from row 2 until the first empty cell in column A, up to row 1000.
-            // Every cell from B to F of such a row must hold a value, since Value2.ToString is
-            // called on each.
+            // Every cell from B to C of such a row must hold a value, since Value2.ToString is
+            // called on each; empty cells in D to F, left by an unmapped row, give empty strings.
             for (int i = 2; i <= 1000; i++)
             {
                 Range x = (Range)sheet.Cells[i, "A"];
@@ -464,13 +464,13 @@ namespace FIUReporting.Classes
                     string str4 = z.Value2.ToString();
                     row["C"] = str4;
                     Range a = (Range)sheet.Cells[i, "D"];
-                    string str5 = a.Value2.ToString();
+                    string str5 = Convert.ToString(a.Value2);
                     row["D"] = str5;
                     Range b = (Range)sheet.Cells[i, "E"];
-                    string str6 = b.Value2.ToString();
+                    string str6 = Convert.ToString(b.Value2);
                     row["E"] = str6;
                     Range c = (Range)sheet.Cells[i, "F"];
-                    string str7 = c.Value2.ToString();
+                    string str7 = Convert.ToString(c.Value2);
                     row["F"] = str7;
 
                     outputTable.Rows.Add(row);

@@ -1926,8 +1926,9 @@ namespace FIUReporting.Classes
         /// <summary>
         /// Copies the error sheet into a table of five text columns named after sheet columns A to
         /// E, starting at row 2 and stopping at the first empty cell in column A or after row 1000.
-        /// Every such row must also hold values in B to E, because each Value2 is converted with
-        /// ToString and an empty cell makes that throw.
+        /// Every such row must also hold values in B to D, because each Value2 is converted with
+        /// ToString and an empty cell makes that throw; an empty E, left by an unmapped row, gives
+        /// an empty string.
         /// </summary>
         private System.Data.DataTable ErrorDTAble(Excel.Workbook book)
         {
@@ -1960,7 +1961,7 @@ namespace FIUReporting.Classes
                     string val3 = ((Object)range3.Value2).ToString();
                     dr["D"] = val3;
                     Excel.Range range4 = (Excel.Range)worksheet.Cells[i, "E"];
-                    string val4 = ((Object)range4.Value2).ToString();
+                    string val4 = Convert.ToString(range4.Value2);
                     dr["E"] = val4;
                     // Rows keep sheet order, which gives the serial numbers in ErrorFileGen.
                     dT.Rows.Add(dr);

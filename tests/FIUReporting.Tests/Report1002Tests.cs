@@ -32,7 +32,8 @@ namespace FIUReporting.Tests
             Assert.Equal(1, xml.Descendants("SecondAddress").Count());
         }
 
-        //Job 2: a fault on a leaf of each kind of record, each mapped to sheet, column and row
+        //Job 2: a fault on a leaf of each kind of record, each mapped to sheet, column and row; a
+        //fault whose row is not found keeps an empty row cell (issue 10, find 1)
         [Fact]
         public void SchemaFaultsPointAtArfCells()
         {
@@ -44,12 +45,13 @@ namespace FIUReporting.Tests
             string list = run.FunPubErrorList(Name, "Schema", Name + ".xml");
             Assert.Equal(new[]
             {
-                "ARFBAT POEmail(F) 18", "ARFBRC PinCode(H) 6", "ARFTRN DebitCredit(H) 7", "ARFINP DateOfBirth(H) 6",
+                "ARFBAT POEmail(F) 18", "ARFBRC PinCode(H) 6", "ARFTRN DebitCredit(H) 7", "ARFACC RiskRating(H) ", "ARFINP DateOfBirth(H) 6",
                 "ARFRPT PriorityRating(R) 7", "ARFACC AccountType(E) 7", "ARFLPE City(L) 6"
             }, ClsTestRun.FunPubRows(list).Select(r => string.Join(" ", r.Skip(2))));
         }
 
-        //Job 3: the leaf rules and the six rules whose messages the program maps, each to its cell
+        //Job 3: the leaf rules and the six rules whose messages the program maps, each to its cell;
+        //a holder that is not found keeps an empty row cell (issue 10, find 2)
         [Fact]
         public void DataQualityFaultsPointAtArfCells()
         {
@@ -63,7 +65,7 @@ namespace FIUReporting.Tests
             {
                 "ARFBAT BatchDate(F) 20", "ARFBRC PinCode(H) 6", "ARFINP PAN(I) 6", "ARFINP RelationFlag(G) 6",
                 "ARFACC CumulativeCreditTurnover(K) 6", "ARFACC CumulativeDebitTurnover(L) 6",
-                "ARFACC CumulativeCashDepositTurnover(M) 6", "ARFACC CumulativeCashWithdrawalTurnover(N) 6",
+                "ARFACC CumulativeCashDepositTurnover(M) 6", "ARFACC CumulativeCashWithdrawalTurnover(N) 6", "ARFLPE RelationFlag(G) ",
                 "ARFRPT LEAInformed(P) 7", "ARFACC BranchRefNum(C) 7", "ARFTRN AccountNumber(D) 8", "ARFLPE RelationFlag(G) 6"
             }, ClsTestRun.FunPubRows(list).Select(r => string.Join(" ", r.Skip(4))));
             Assert.All(ClsTestRun.FunPubRows(list), r => Assert.Equal(new[] { "Error", "Data quality" }, r.Skip(1).Take(2)));

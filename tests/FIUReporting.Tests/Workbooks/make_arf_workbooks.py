@@ -81,14 +81,19 @@ FAULTS = {
     "ARF_LessThan.xlsx": {"ARFRPT!N7": "Amount < 10 lakh"},
     "ARF_GreaterThan.xlsx": {"ARFRPT!O7": "Turnover > income"},
     "ARF_WrongType.xlsx": {"ARFBAT!F2": "CTR"},
-    # one fault on a leaf of each kind of record (batch, report, account, branch, transaction, person)
+    # one fault on a leaf of each kind of record (batch, report, account, branch, transaction, person),
+    # and one on an account whose number ends in a space, so that no row of ARFACC is found for it
     "ARF_SchemaErrors.xlsx": {"ARFBAT!F18": "po.samplebank.in", "ARFRPT!R7": "P9", "ARFACC!E7": "",
-                              "ARFBRC!H6": "411-004", "ARFTRN!H7": "X", "ARFINP!H6": "11/02/1980", "ARFLPE!L6": ""},
-    # leaf rules of each kind, and the six rules that the program maps by their message
-    "ARF_DqrErrors.xlsx": {"ARFBAT!F20": "2099-01-01", "ARFRPT!Q7": "", "ARFACC!C7": "BR009", "ARFBRC!H6": "4110",
-                           "ARFTRN!D8": "CA9999", "ARFINP!I6": "ABCCK1234F",
-                           "ARFINP!G7": "C", "ARFINP!G6": "C", "ARFTRN!G7": "C",
-                           "ARFACC!K6": 400000, "ARFACC!L6": 300000, "ARFACC!M6": 400000},
+                              "ARFBRC!H6": "411-004", "ARFTRN!H7": "X", "ARFINP!H6": "11/02/1980", "ARFLPE!L6": "",
+                              "ARFACC!D6": "SB1001 ", "ARFACC!H6": "X"},
+    # leaf rules of each kind, and the six rules that the program maps by their message; account
+    # SB1002 (row 8) has no person at all, so no row is found for its holder
+    "ARF_DqrErrors.xlsx": dict({"ARFBAT!F20": "2099-01-01", "ARFRPT!Q7": "", "ARFACC!C7": "BR009", "ARFBRC!H6": "4110",
+                                "ARFTRN!D8": "CA9999", "ARFINP!I6": "ABCCK1234F",
+                                "ARFINP!G7": "C", "ARFINP!G6": "C", "ARFTRN!G7": "C",
+                                "ARFACC!K6": 400000, "ARFACC!L6": 300000, "ARFACC!M6": 400000},
+                               **{"ARFACC!" + xlsx.col_letters(c + 1) + "8": v for c, v in
+                                  enumerate([3, 1, "BR001", "SB1002"] + SHEETS["ARFACC"][1][0][4:])}),
 }
 
 if __name__ == "__main__":
