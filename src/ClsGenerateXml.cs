@@ -138,7 +138,7 @@ namespace FIUReporting.Classes
                 bool isErrorBackUpEnabled = bool.Parse(System.Configuration.ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[0]);
                 if (isErrorBackUpEnabled)
                 {
-                    string SubDirPath = OutputFolderPath + "\\ErrorFiles";
+                    string SubDirPath = OutputFolderPath + "\\" + ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[1];
                     if (!System.IO.Directory.Exists(SubDirPath)) System.IO.Directory.CreateDirectory(SubDirPath);
                     string srcPath = OutputFolderPath + "\\" + OutputFileName + "_Key_Errors.html";
                     System.IO.File.Copy(srcPath, OutputFolderPath + "\\" + ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + OutputXmlCopyName + "_Key_Errors_" + DateTime.Now.ToString("dd-MM-yyyy HH.mm.ss") + ".html");
@@ -394,7 +394,7 @@ namespace FIUReporting.Classes
                     bool isErrorBackUpEnabled = bool.Parse(System.Configuration.ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[0]);
                     if (isErrorBackUpEnabled)
                     {
-                        string SubDirPath = OutputFolderPath + "\\ErrorFiles";
+                        string SubDirPath = OutputFolderPath + "\\" + ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[1];
                         if (!System.IO.Directory.Exists(SubDirPath)) System.IO.Directory.CreateDirectory(SubDirPath);
                         string srcPath = OutputFolderPath + "\\" + OutputFileName + "_DQR_Errors.html";
                         System.IO.File.Copy(srcPath, OutputFolderPath + "\\" + ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + OutputXmlCopyName + "_DQR_Errors_" + errorFilesNamewithDate + ".html");
@@ -1557,11 +1557,14 @@ namespace FIUReporting.Classes
                     System.IO.File.Delete(InputClientExcel);
                 }
 
-                // The backup made by FunPubGenerateXml is replaced with the rewritten report.
-                // timestmp must be the timestamp used for that copy, or the names do not line up.
-                // The subfolder is the part of IsErrorBackUpEnabled after '~'.
-                System.IO.File.Delete(OutputFolderPath + "\\" + ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + outcpy + "_DQR_Errors_" + timestmp + ".html");
-                System.IO.File.Copy(OriginalFileNm, OutputFolderPath + "\\" + ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + outcpy + "_DQR_Errors_" + timestmp + ".html");
+                // When backups are enabled, the backup made by FunPubGenerateXml is replaced with
+                // the rewritten report. timestmp must be the timestamp used for that copy, or the
+                // names do not line up. The subfolder is the part of IsErrorBackUpEnabled after '~'.
+                if (bool.Parse(ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[0]))
+                {
+                    System.IO.File.Delete(OutputFolderPath + "\\" + ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + outcpy + "_DQR_Errors_" + timestmp + ".html");
+                    System.IO.File.Copy(OriginalFileNm, OutputFolderPath + "\\" + ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + outcpy + "_DQR_Errors_" + timestmp + ".html");
+                }
 
 
 
@@ -2166,8 +2169,11 @@ namespace FIUReporting.Classes
                     System.IO.File.Delete(InputClientExcel);
                 }
 
-                System.IO.File.Delete(OutputFolderPath + "\\" + ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + outcpy + "_DQR_Errors_" + timestmp + ".html");
-                System.IO.File.Copy(OriginalFileNm, OutputFolderPath + "\\" + ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + outcpy + "_DQR_Errors_" + timestmp + ".html");
+                if (bool.Parse(ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[0]))
+                {
+                    System.IO.File.Delete(OutputFolderPath + "\\" + ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + outcpy + "_DQR_Errors_" + timestmp + ".html");
+                    System.IO.File.Copy(OriginalFileNm, OutputFolderPath + "\\" + ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + outcpy + "_DQR_Errors_" + timestmp + ".html");
+                }
 
 
                 if (System.IO.Directory.Exists(OutputFolderPath + "\\DQRErrorExcel" + g + "_files"))

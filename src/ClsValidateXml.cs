@@ -192,7 +192,7 @@ namespace FIUReporting.Classes
             string isErrorBak = ConfigurationSettings.AppSettings["IsErrorBackUpEnabled"];
             if (Boolean.Parse(isErrorBak.Split('~')[0]))
             {
-                string dest = OutFilePath + "\\ErrorFiles";
+                string dest = OutFilePath + "\\" + isErrorBak.Split('~')[1];
                 if (!(Directory.Exists(dest)))
                     Directory.CreateDirectory(dest);
                 // The copy is named shortname, then _Schema_Errors_, then the timestamp, with
@@ -1181,13 +1181,15 @@ namespace FIUReporting.Classes
                 {
                     File.Delete(InputClientExcelCpy);
                 }
-                // The backup made by write still holds the raw line-number list, so it is deleted
-                // and copied again from the rewritten HTML file, its name rebuilt from shortname
-                // and the timestamp field. File.Delete does nothing for a missing file, but the
-                // folder named in the setting must exist.
-                File.Delete(OutFilePath + "\\" + ConfigurationManager.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + shortname + "_Schema_Errors_" + timestamp + ".html");
-                string originalFile = OutFilePath + "\\" + Path.GetFileNameWithoutExtension(OutFilePath + "\\" + XmlFileName) + "_Schema_Errors.html";
-                File.Copy(originalFile,(OutFilePath + "\\" + ConfigurationManager.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + shortname + "_Schema_Errors_" + timestamp + ".html"));
+                // When backups are enabled, the backup made by write still holds the raw
+                // line-number list, so it is deleted and copied again from the rewritten HTML
+                // file, its name rebuilt from shortname and the timestamp field.
+                if (Boolean.Parse(ConfigurationManager.AppSettings["IsErrorBackUpEnabled"].Split('~')[0]))
+                {
+                    File.Delete(OutFilePath + "\\" + ConfigurationManager.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + shortname + "_Schema_Errors_" + timestamp + ".html");
+                    string originalFile = OutFilePath + "\\" + Path.GetFileNameWithoutExtension(OutFilePath + "\\" + XmlFileName) + "_Schema_Errors.html";
+                    File.Copy(originalFile,(OutFilePath + "\\" + ConfigurationManager.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + shortname + "_Schema_Errors_" + timestamp + ".html"));
+                }
                 // Removes the companion folder named after xlsTmpPath's stem plus _files, with all
                 // its contents.
                 if (Directory.Exists(OutFilePath + "\\SchemaErrorExcel" + ffilename + "_files"))
@@ -1776,11 +1778,14 @@ namespace FIUReporting.Classes
                     File.Delete(InputClientExcelCpy);
                 }
 
-                // Rebuilds the backup from the rewritten list, as the other resolver does; the
-                // timestamp field must still hold the value set in write.
-                File.Delete(OutFilePath + "\\" + ConfigurationManager.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + shortname + "_Schema_Errors_" + timestamp + ".html");
-                string originalFile = OutFilePath + "\\" + Path.GetFileNameWithoutExtension(OutFilePath + "\\" + XmlFileName) + "_Schema_Errors.html";
-                File.Copy(originalFile, (OutFilePath + "\\" + ConfigurationManager.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + shortname + "_Schema_Errors_" + timestamp + ".html"));
+                // Rebuilds the backup from the rewritten list when backups are enabled, as the
+                // other resolver does; the timestamp field must still hold the value set in write.
+                if (Boolean.Parse(ConfigurationManager.AppSettings["IsErrorBackUpEnabled"].Split('~')[0]))
+                {
+                    File.Delete(OutFilePath + "\\" + ConfigurationManager.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + shortname + "_Schema_Errors_" + timestamp + ".html");
+                    string originalFile = OutFilePath + "\\" + Path.GetFileNameWithoutExtension(OutFilePath + "\\" + XmlFileName) + "_Schema_Errors.html";
+                    File.Copy(originalFile, (OutFilePath + "\\" + ConfigurationManager.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + shortname + "_Schema_Errors_" + timestamp + ".html"));
+                }
                 if (Directory.Exists(OutFilePath + "\\SchemaErrorExcel" + ffilename + "_files"))
                 {
                     Directory.Delete(OutFilePath + "\\SchemaErrorExcel" + ffilename + "_files", true);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -84,16 +85,27 @@ namespace FIUReporting.Tests
         }
 
         //The error list <Name>_<Kind>_Errors.html of a failed step, after checking that the run left
-        //it, its copy in ErrorFiles with the same text, the other files named and nothing else
+        //it, the other files named and nothing else but, when IsErrorBackUpEnabled is on, one copy
+        //with the same text in the folder that the setting names
         public string FunPubErrorList(string Name, string Kind, params string[] OtherFiles)
         {
             string[] files = FunPubFiles();
+            string[] setting = ConfigurationManager.AppSettings["IsErrorBackUpEnabled"].Split('~');
             string copyName = string.Join("_", Name.Split('_').Take(2));
-            string backup = files.Single(f => Regex.IsMatch(f, "^ErrorFiles/" + copyName + "_" + Kind + @"_Errors_\d\d-\d\d-\d{4} \d\d\.\d\d\.\d\d\.html$"));
-            Assert.Equal(OtherFiles.Concat(new[] { backup, Name + "_" + Kind + "_Errors.html" }).OrderBy(f => f), files);
+            string[] backups = files.Where(f => Regex.IsMatch(f, "^" + setting[1] + "/" + copyName + "_" + Kind + @"_Errors_\d\d-\d\d-\d{4} \d\d\.\d\d\.\d\d\.html$")).ToArray();
+            Assert.Equal(bool.Parse(setting[0]) ? 1 : 0, backups.Length);
+            Assert.Equal(OtherFiles.Concat(backups).Concat(new[] { Name + "_" + Kind + "_Errors.html" }).OrderBy(f => f), files);
             string list = FunPubRead(Name + "_" + Kind + "_Errors.html");
-            Assert.Equal(list, FunPubRead(backup));
+            Assert.All(backups, b => Assert.Equal(list, FunPubRead(b)));
             return list;
+        }
+
+        //Sets a setting of the program for the runs that follow, in the settings that Mono's
+        //configuration system has read from the config file and keeps
+        public static void FunPubSetSetting(string Key, string Value)
+        {
+            object system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            ((Configuration)system.GetType().GetProperty("Configuration", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(system)).AppSettings.Settings[Key].Value = Value;
         }
 
         //The data cells of each row of an error list

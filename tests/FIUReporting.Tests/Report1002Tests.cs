@@ -85,6 +85,28 @@ namespace FIUReporting.Tests
             Assert.Empty(run.FunPubFiles());
         }
 
+        //Issue 10, finds 3 to 5: each error list is copied into the folder that IsErrorBackUpEnabled
+        //names, which the run creates, and nowhere when the setting is off
+        [Theory]
+        [InlineData("True~Backup")]
+        [InlineData("False~ErrorFiles")]
+        public void ErrorListBackupFollowsTheSetting(string Setting)
+        {
+            ClsTestRun.FunPubSetSetting("IsErrorBackUpEnabled", Setting);
+            try
+            {
+                ClsTestRun.Generate("ARF_KeyErrors.xlsx", "1002").FunPubErrorList(Name, "Key");
+                ClsTestRun.Generate("ARF_SchemaErrors.xlsx", "1002").FunPubErrorList(Name, "Schema", Name + ".xml");
+                ClsTestRun.Generate("ARF_DqrErrors.xlsx", "1002").FunPubErrorList(Name, "DQR", Name + ".xml");
+                ClsTestRun.Generate("CRF_SchemaErrors.xlsx", "1001").FunPubErrorList("CCR_CRF_BACOS00001_04", "Schema", "CCR_CRF_BACOS00001_04.xml");
+                ClsTestRun.Generate("CRF_DqrErrors.xlsx", "1001").FunPubErrorList("CCR_CRF_BACOS00001_02", "DQR", "CCR_CRF_BACOS00001_02.xml");
+            }
+            finally
+            {
+                ClsTestRun.FunPubSetSetting("IsErrorBackUpEnabled", "True~ErrorFiles");
+            }
+        }
+
         //Issue 4: a workbook whose report type is not STR is refused and nothing is written
         [Fact]
         public void OtherReportTypeIsRefused()
