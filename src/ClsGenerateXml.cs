@@ -1478,12 +1478,14 @@ namespace FIUReporting.Classes
             {
                 // Both Excel instances are ended by killing their processes, not by closing the
                 // workbooks, so nothing is saved back. This must come before the temporary files
-                // below are deleted, since Excel holds them open. If only one instance was
-                // created, neither is killed here.
+                // below are deleted, since Excel holds them open. If only the first instance was
+                // created, it is quit.
                 if (eobj != null && eClient != null)
                 {
                     ExcelKiller(eobj, eClient);
                 }
+                else if (eobj != null)
+                    eobj.Quit();
                 // Only the last Range held in each of these variables is released here; wrappers
                 // for earlier cells are left to the collections below.
                 if (x != null)
@@ -2115,6 +2117,8 @@ namespace FIUReporting.Classes
                 {
                     ExcelKiller(eobj, eClient);
                 }
+                else if (eobj != null)
+                    eobj.Quit();
                 if (x != null)
                 {
                     Marshal.ReleaseComObject(x);

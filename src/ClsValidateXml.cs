@@ -1113,15 +1113,18 @@ namespace FIUReporting.Classes
             }
             finally
             {
-                // The Excel processes are killed only when both instances were created. Killing
-                // ends Excel without saving, so the readable list must already be in the HTML file
-                // by now.
+                // The Excel processes are killed when both instances were created, and a lone first
+                // instance is quit. Killing ends Excel without saving, so the readable list must
+                // already be in the HTML file by now.
                 if (!System.Object.ReferenceEquals(newXmlAC, null) && !System.Object.ReferenceEquals(newClientAC, null))
                 {
                     xmlBook.EnableAutoRecover = false;
-                    xlsBook.EnableAutoRecover = false;
+                    if (!System.Object.ReferenceEquals(xlsBook, null))
+                        xlsBook.EnableAutoRecover = false;
                     ExcelKiller(newXmlAC, newClientAC);
                 }
+                else if (!System.Object.ReferenceEquals(newXmlAC, null))
+                    newXmlAC.Quit();
                 // Each range variable was reassigned many times in the loops, so only its last
                 // object is released here; the earlier wrappers are left to the garbage collector,
                 // which the repeated Collect calls below run.
@@ -1730,13 +1733,16 @@ namespace FIUReporting.Classes
             }
             finally
             {
-                // Both processes are killed only when both instances started.
+                // Both processes are killed when both instances started; a lone first one is quit.
                 if (!System.Object.ReferenceEquals(newXmlAC, null) && !System.Object.ReferenceEquals(newClientAC, null))
                 {
                     xmlBook.EnableAutoRecover = false;
-                    xlsBook.EnableAutoRecover = false;
+                    if (!System.Object.ReferenceEquals(xlsBook, null))
+                        xlsBook.EnableAutoRecover = false;
                     ExcelKiller(newXmlAC, newClientAC);
                 }
+                else if (!System.Object.ReferenceEquals(newXmlAC, null))
+                    newXmlAC.Quit();
                 if (aRangeSchemaErr != null)
                     Marshal.ReleaseComObject(aRangeSchemaErr);
                 if (aRangeSchemaErr1 != null)
