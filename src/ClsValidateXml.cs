@@ -384,7 +384,7 @@ namespace FIUReporting.Classes
                             if (eRef.Name.LocalName == "ReportType")
                             {
                                 aRangeSchemaErr.Value2 = "ARFBAT";
-                                aRangeSchemaErr1.Value2 = "F";
+                                aRangeSchemaErr1.Value2 = "ReportType(F)";
                                 aRangeSchemaErr2.Value2 = "2";
                             }
                             else if (eRef.Name.LocalName == "ReportFormatType")
@@ -1000,7 +1000,7 @@ namespace FIUReporting.Classes
                                     aRangeSchemaErr2.Value2 = arflpErrLineNum;
                                 }
                             }
-                            else if (eRef.Parent.Parent.Name.LocalName == "PersonDetails")
+                            else if (eRef.Parent.Parent?.Name.LocalName == "PersonDetails")
                             {
                                 // For elements one level below PersonDetails, such as fields of an
                                 // address block, the key and both flags come from the
