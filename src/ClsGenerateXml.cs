@@ -62,7 +62,7 @@ namespace FIUReporting.Classes
 
         string strFIUREID = "XX";  
 
-        if(ReportDetails.PropPubStrRptMonthQuery!=null&&ReportDetails.PropPubStrRptMonthQuery.Trim()!=string.Empty)
+        if(ReportDetails.PropPubStrFIUREIDQuery!=null&&ReportDetails.PropPubStrFIUREIDQuery.Trim()!=string.Empty)
         {
             strFIUREID = new ClsCommon().FunPubDTQueryOnExcel(InputFilePath, ReportDetails.PropPubStrFIUREIDQuery).Rows[0][0].ToString();    //To read the FIUREID from excel and append it to Output Filename    
         }
