@@ -378,10 +378,9 @@ namespace FIUReporting.Classes
                 readContentsToCheckIfError = File.ReadAllText(OutputFolderPath + "\\" + OutputFileName + "_DQR_Errors.html");
 
                 // The report counts as error-free only when it is exactly the XML declaration plus
-                // the header row with no data rows. This holds after the trailing zero bytes from
-                // the buffer write are removed and the text is trimmed. Any change to the header
-                // markup, encoding or spacing that the XSLT emits makes every run land in the
-                // error branch.
+                // the header row with no data rows. This holds after any zero bytes are removed
+                // and the text is trimmed. Any change to the header markup, encoding or spacing
+                // that the XSLT emits makes every run land in the error branch.
                 if (readContentsToCheckIfError.Replace("\0", "").Trim() == "<?xml version=\"1.0\" encoding=\"utf-8\"?><table border=\"1\"><tr><th>Severity</th><th>Type</th><th>Description</th><th>Position</th></tr></table>")
                 {
                     File.Delete(OutputFolderPath + "\\" + OutputFileName + "_DQR_Errors.html");
@@ -2541,10 +2540,8 @@ namespace FIUReporting.Classes
                 sw = new StreamWriter(ms);
                 System.Xml.IXmlLineInfo xmlLineInfo = (System.Xml.IXmlLineInfo)Xr;
                 var lineNumber = xmlLineInfo.LineNumber;
-                // GetBuffer returns the stream's whole internal buffer, not just the bytes the
-                // transform wrote, so the report file can end with trailing zero bytes. The caller
-                // strips "\0" before it inspects the file.
-                File.WriteAllBytes(ParamStrOutputFile, ms.GetBuffer());
+                // ToArray returns just the bytes the transform wrote.
+                File.WriteAllBytes(ParamStrOutputFile, ms.ToArray());
 
             }
 
