@@ -127,8 +127,14 @@ namespace FIUReporting.Classes
             // Example: OutPath Out and XmlFile Batch.xml open Out\Batch.xml.
             XmlReader reader = XmlReader.Create(OutPath + "\\" + XmlFile, settings);
             
-            while (reader.Read()) ;
-            reader.Close();
+            try
+            {
+                while (reader.Read()) ;
+            }
+            finally
+            {
+                reader.Close();
+            }
             // A list left by an earlier run is removed first, so after a valid run no old
             // _Schema_Errors.html remains beside the XML.
             if (File.Exists(OutFilePath + "\\" + Path.GetFileNameWithoutExtension(OutFilePath + "\\" + XmlFileName) + "_Schema_Errors.html"))
