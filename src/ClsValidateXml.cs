@@ -178,7 +178,7 @@ namespace FIUReporting.Classes
                 // line and column reported by the reader; the line number is the key the resolvers
                 // use to find the failing XML element.
                 writer.WriteLine("<tr>" + "<td>" + (x.PropPubBoolIsWarning ? "Warning" : "Error") + "</td>"
-                    + "<td>" + x.PropPubStrDescription + "</td>"
+                    + "<td>" + System.Net.WebUtility.HtmlEncode(x.PropPubStrDescription) + "</td>"
                 + "<td>" + x.PropPubIntLineNumber + "</td>"
                 + "<td>" + x.PropPubIntLinePosition + "</td></tr>");
 
@@ -1830,7 +1830,7 @@ namespace FIUReporting.Classes
                     // Columns 1 to 4 of the table are B to E; e.g. a mapped row becomes 1, the
                     // message, ARFBRC, X(D) and 12.
                     writer.WriteLine("<tr>" + "<td>" + SrNo + "</td><td>"
-                + x[dt.Columns[1]].ToString() + "</td><td>"
+                + System.Net.WebUtility.HtmlEncode(x[dt.Columns[1]].ToString()) + "</td><td>"
                 + x[dt.Columns[2]].ToString() + "</td><td>"
                 + x[dt.Columns[3]].ToString() + "</td><td>"
                 + x[dt.Columns[4]].ToString() + "</td></tr>");
