@@ -6,12 +6,12 @@ using Xunit;
 namespace FIUReporting.Tests
 {
     //Report 1001 (CCR) run end to end on the CRF workbooks made by Workbooks/make_crf_workbooks.py.
-    //Each run must also leave no temporary copy behind and show no exception (job 4).
+    //Each run must also leave no temporary copy behind and show no exception.
     public class Report1001Tests
     {
         private const string Name = "CCR_CRF_BACOS00001_04";
 
-        //Job 1: two reports with their branches and six notes give a valid XML, the blank optional
+        //Two reports with their branches and six notes give a valid XML, the blank optional
         //elements removed, and no DQR list stays
         [Fact]
         public void GoodWorkbookGivesValidXmlWithoutOptionalBlanks()
@@ -32,7 +32,7 @@ namespace FIUReporting.Tests
             Assert.Equal(2, xml.Descendants("Remarks").Count());
         }
 
-        //Job 2: each XSD fault is mapped to its CRF sheet, column and row, ReasonOfRevision to row 26
+        //Each XSD fault is mapped to its CRF sheet, column and row, ReasonOfRevision to row 26
         [Fact]
         public void SchemaFaultsPointAtCrfCells()
         {
@@ -49,7 +49,7 @@ namespace FIUReporting.Tests
             }, ClsTestRun.FunPubRows(list).Select(r => string.Join(" ", r.Skip(2))).ToArray());
         }
 
-        //Job 3: one finding of each rule of CCR.xslt, each mapped to its CRF cell
+        //One finding of each rule of CCR.xslt, each mapped to its CRF cell
         [Fact]
         public void DataQualityFaultsPointAtCrfCells()
         {

@@ -6,13 +6,13 @@ using Xunit;
 namespace FIUReporting.Tests
 {
     //Report 1002 (STR) run end to end on the ARF workbooks made by Workbooks/make_arf_workbooks.py.
-    //Each test also checks the whole list of files left, so no temporary copy may stay (job 4).
+    //Each test also checks the whole list of files left, so no temporary copy may stay.
     public class Report1002Tests
     {
         //STR_ARF_<FIUREID>_<month>: ARFBAT!F7 and F21 of the workbooks
         private const string Name = "STR_ARF_BAXYZ12345_04";
 
-        //Job 1: a valid XML named after FIUREID and month, in schema order, without blank optional
+        //A valid XML named after FIUREID and month, in schema order, without blank optional
         //elements, one to three AlertIndicator per report, and no DQR list
         [Fact]
         public void GoodWorkbookGivesValidXml()
@@ -32,8 +32,8 @@ namespace FIUReporting.Tests
             Assert.Equal(1, xml.Descendants("SecondAddress").Count());
         }
 
-        //Job 2: a fault on a leaf of each kind of record, each mapped to sheet, column and row; a
-        //fault whose row is not found keeps an empty row cell (issue 10, find 1)
+        //A fault on a leaf of each kind of record, each mapped to sheet, column and row; a
+        //fault whose row is not found keeps an empty row cell
         [Fact]
         public void SchemaFaultsPointAtArfCells()
         {
@@ -50,8 +50,8 @@ namespace FIUReporting.Tests
             }, ClsTestRun.FunPubRows(list).Select(r => string.Join(" ", r.Skip(2))));
         }
 
-        //Job 3: the leaf rules and the six rules whose messages the program maps, each to its cell;
-        //a holder that is not found keeps an empty row cell (issue 10, find 2)
+        //The leaf rules and the six rules whose messages the program maps, each to its cell;
+        //a holder that is not found keeps an empty row cell
         [Fact]
         public void DataQualityFaultsPointAtArfCells()
         {
@@ -71,7 +71,7 @@ namespace FIUReporting.Tests
             Assert.All(ClsTestRun.FunPubRows(list), r => Assert.Equal(new[] { "Error", "Data quality" }, r.Skip(1).Take(2)));
         }
 
-        //Issue 3: '<' in GroundsOfSuspicion or '>' in DetailsOfInvestigations stops the run before
+        //'<' in GroundsOfSuspicion or '>' in DetailsOfInvestigations stops the run before
         //any file is written
         [Theory]
         [InlineData("ARF_LessThan.xlsx", "'<' is Not allowed in GroundsOfSuspicion column-Sheet:ARFRPT,Position:N7")]
@@ -85,7 +85,7 @@ namespace FIUReporting.Tests
             Assert.Empty(run.FunPubFiles());
         }
 
-        //Issue 10, finds 3 to 5: each error list is copied into the folder that IsErrorBackUpEnabled
+        //Each error list is copied into the folder that IsErrorBackUpEnabled
         //names, which the run creates, and nowhere when the setting is off
         [Theory]
         [InlineData("True~Backup")]
@@ -107,7 +107,7 @@ namespace FIUReporting.Tests
             }
         }
 
-        //Issue 4: a workbook whose report type is not STR is refused and nothing is written
+        //A workbook whose report type is not STR is refused and nothing is written
         [Fact]
         public void OtherReportTypeIsRefused()
         {
@@ -118,7 +118,7 @@ namespace FIUReporting.Tests
             Assert.Empty(run.FunPubFiles());
         }
 
-        //Issue 4: each result of KEY0 other than TRUE is one row of the key list, and no XML is made;
+        //Each result of KEY0 other than TRUE is one row of the key list, and no XML is made;
         //a passing run removes that list
         [Fact]
         public void KeyFailuresAreListed()
