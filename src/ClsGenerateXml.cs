@@ -164,7 +164,6 @@ namespace FIUReporting.Classes
                 // collection shrinks.
                 for (int a = DSSchemaReportWise.Relations.Count - 1; a >= 0; a--)
                 {
-                    DataRelation relation = DSSchemaReportWise.Relations[a];
                     DSSchemaReportWise.Relations.RemoveAt(a);
                 }
 
@@ -247,8 +246,7 @@ namespace FIUReporting.Classes
                 // schema applies when WriteXml runs.
                 for (int b = 0; b < relationList.Count; b++)
                 {
-                    DataRelation relation = relationList[b];
-                    DSSchemaReportWise.Relations.Add(relation);
+                    DSSchemaReportWise.Relations.Add(relationList[b]);
                 }
 
                 // WriteXml leaves out columns that hold DBNull, so every null becomes an empty
@@ -368,14 +366,11 @@ namespace FIUReporting.Classes
                 // without data rows means no errors.
                 FunPriDQRValidation(strXmlFilePath, strXSLTFilePath, OutputFolderPath + "\\" + OutputFileName + "_DQR_Errors.html");
 
-                string errorFilesNamewithDate;
-
                 // One timestamp is taken here and passed on, so the backup made below and the one
                 // replaced by GetDqrExcel or GetCcrDqrExcel have the same name.
-                errorFilesNamewithDate= DateTime.Now.ToString("dd-MM-yyyy HH.mm.ss");
+                string errorFilesNamewithDate = DateTime.Now.ToString("dd-MM-yyyy HH.mm.ss");
 
-                string readContentsToCheckIfError;
-                readContentsToCheckIfError = File.ReadAllText(OutputFolderPath + "\\" + OutputFileName + "_DQR_Errors.html");
+                string readContentsToCheckIfError = File.ReadAllText(OutputFolderPath + "\\" + OutputFileName + "_DQR_Errors.html");
 
                 // The report counts as error-free only when it is exactly the XML declaration plus
                 // the header row with no data rows. This holds after any zero bytes are removed
@@ -452,25 +447,18 @@ namespace FIUReporting.Classes
                 if (x.Value2 != null)
                 {
                     row = outputTable.NewRow();
-                    x = (Range)sheet.Cells[i, "A"];
-                    string str = x.Value2.ToString();
-                    row["A"] = str;
+                    row["A"] = x.Value2.ToString();
 
                     Range y = (Range)sheet.Cells[i, "B"];
-                    string str3 = y.Value2.ToString();
-                    row["B"] = str3;
+                    row["B"] = y.Value2.ToString();
                     Range z = (Range)sheet.Cells[i, "C"];
-                    string str4 = z.Value2.ToString();
-                    row["C"] = str4;
+                    row["C"] = z.Value2.ToString();
                     Range a = (Range)sheet.Cells[i, "D"];
-                    string str5 = Convert.ToString(a.Value2);
-                    row["D"] = str5;
+                    row["D"] = Convert.ToString(a.Value2);
                     Range b = (Range)sheet.Cells[i, "E"];
-                    string str6 = Convert.ToString(b.Value2);
-                    row["E"] = str6;
+                    row["E"] = Convert.ToString(b.Value2);
                     Range c = (Range)sheet.Cells[i, "F"];
-                    string str7 = Convert.ToString(c.Value2);
-                    row["F"] = str7;
+                    row["F"] = Convert.ToString(c.Value2);
 
                     outputTable.Rows.Add(row);
                 }
@@ -485,8 +473,7 @@ namespace FIUReporting.Classes
         //Method is used to generate error in the Html file
         private void ErrorFileGenDQR(string TempExcelPath, string OriginalFileNm, Workbook book)
         {
-            DataTable dtErrors = new DataTable();
-            dtErrors = ErrorDTAble(book);
+            DataTable dtErrors = ErrorDTAble(book);
 
             StreamWriter streamWriter = new StreamWriter(OriginalFileNm);
 
@@ -543,7 +530,6 @@ namespace FIUReporting.Classes
             File.Copy(ClientExcel, InputClientExcel);
 
             string valueCal = "";
-            XElement dataNode = null;
 
             Microsoft.Office.Interop.Excel.ApplicationClass eobj = null;
             Microsoft.Office.Interop.Excel.ApplicationClass eClient = null;
@@ -617,7 +603,6 @@ namespace FIUReporting.Classes
                         // not saved for it.
                         if (query.Count() == 1)
                         {
-                            dataNode = query.ElementAt(0);
                             // Leaf elements are mapped through their own name or their parent's
                             // identifying sibling. Elements with children fall to the
                             // description-based rules in the else branch.
@@ -803,10 +788,9 @@ namespace FIUReporting.Classes
                                     // among the failing tag's siblings.
                                     foreach (XElement ele in query.ElementAt(0).Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "ReportSerialNum")
+                                        if (ele.Name.LocalName == "ReportSerialNum")
                                         {
-                                            valueCal = eleName.Value.ToString();
+                                            valueCal = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -843,10 +827,9 @@ namespace FIUReporting.Classes
                                 {
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "ReportSerialNum")
+                                        if (ele.Name.LocalName == "ReportSerialNum")
                                         {
-                                            valueCal = eleName.Value.ToString();
+                                            valueCal = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -876,10 +859,9 @@ namespace FIUReporting.Classes
                                     string valueAccount = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "AccountNumber")
+                                        if (ele.Name.LocalName == "AccountNumber")
                                         {
-                                            valueAccount = eleName.Value.ToString();
+                                            valueAccount = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -915,10 +897,9 @@ namespace FIUReporting.Classes
                                     string accountRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "BranchRefNum")
+                                        if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = eleName.Value.ToString();
+                                            accountRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -947,10 +928,9 @@ namespace FIUReporting.Classes
                                     string accountRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "BranchRefNum")
+                                        if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = eleName.Value.ToString();
+                                            accountRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -979,10 +959,9 @@ namespace FIUReporting.Classes
                                     string accountRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "BranchRefNum")
+                                        if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = eleName.Value.ToString();
+                                            accountRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -1011,10 +990,9 @@ namespace FIUReporting.Classes
                                     string accountRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "BranchRefNum")
+                                        if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = eleName.Value.ToString();
+                                            accountRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -1044,10 +1022,9 @@ namespace FIUReporting.Classes
                                     int counterS = 0;
                                     foreach (XElement ele in query.ElementAt(0).Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "TransactionID")
+                                        if (ele.Name.LocalName == "TransactionID")
                                         {
-                                            transactionIDValueS = eleName.Value.ToString();
+                                            transactionIDValueS = ele.Value.ToString();
                                             counterS++;
                                             break;
                                         }
@@ -1085,10 +1062,9 @@ namespace FIUReporting.Classes
                                     int counterS = 0;
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "TransactionID")
+                                        if (ele.Name.LocalName == "TransactionID")
                                         {
-                                            transactionIDValueS = eleName.Value.ToString();
+                                            transactionIDValueS = ele.Value.ToString();
                                             counterS++;
                                             break;
                                         }
@@ -1127,16 +1103,15 @@ namespace FIUReporting.Classes
                                     int counterIndv = 0;
                                     foreach (XElement ele in query.ElementAt(0).Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "PersonName")
+                                        if (ele.Name.LocalName == "PersonName")
                                         {
-                                            personNameValue = eleName.Value.ToString();
+                                            personNameValue = ele.Value.ToString();
                                         }
-                                        else if (eleName.Name.LocalName == "LegalPerson")
+                                        else if (ele.Name.LocalName == "LegalPerson")
                                         {
                                             counterLP++;
                                         }
-                                        else if (eleName.Name.LocalName == "Individual")
+                                        else if (ele.Name.LocalName == "Individual")
                                         {
                                             counterIndv++;
                                         }
@@ -1212,16 +1187,15 @@ namespace FIUReporting.Classes
                                     int counterIndv = 0;
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "PersonName")
+                                        if (ele.Name.LocalName == "PersonName")
                                         {
-                                            personNameValue = eleName.Value.ToString();
+                                            personNameValue = ele.Value.ToString();
                                         }
-                                        else if (eleName.Name.LocalName == "LegalPerson")
+                                        else if (ele.Name.LocalName == "LegalPerson")
                                         {
                                             counterLP++;
                                         }
-                                        else if (eleName.Name.LocalName == "Individual")
+                                        else if (ele.Name.LocalName == "Individual")
                                         {
                                             counterIndv++;
                                         }
@@ -1581,11 +1555,8 @@ namespace FIUReporting.Classes
 
         public void Fn(string Lst)
         {
-            int Comount = 0;
             // This kills every Excel process whose main window title contains ErrorExcel,
             // whichever program started it.
-            Comount = (from p in System.Diagnostics.Process.GetProcesses()
-                       select p).Count();
             foreach (System.Diagnostics.Process p in System.Diagnostics.Process.GetProcesses())
             {
                 if (p.ProcessName == "EXCEL")
@@ -1624,7 +1595,6 @@ namespace FIUReporting.Classes
             File.Copy(ClientExcel, InputClientExcel);
 
             string valueCal = "";
-            XElement dataNode = null;
 
             Microsoft.Office.Interop.Excel.ApplicationClass eobj = null;
             Microsoft.Office.Interop.Excel.ApplicationClass eClient = null;
@@ -1685,7 +1655,6 @@ namespace FIUReporting.Classes
 
                         if (query.Count() == 1)
                         {
-                            dataNode = query.ElementAt(0);
                             if (query.ElementAt(0).Elements().Count() < 1)
                             {
                                 if (query.ElementAt(0).Name.LocalName == "ReportType")
@@ -1862,10 +1831,9 @@ namespace FIUReporting.Classes
 
                                     foreach (XElement ele in query.ElementAt(0).Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "ReportSerialNum")
+                                        if (ele.Name.LocalName == "ReportSerialNum")
                                         {
-                                            valueCal = eleName.Value.ToString();
+                                            valueCal = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -1894,10 +1862,9 @@ namespace FIUReporting.Classes
                                 {
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "ReportSerialNum")
+                                        if (ele.Name.LocalName == "ReportSerialNum")
                                         {
-                                            valueCal = eleName.Value.ToString();
+                                            valueCal = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -1927,10 +1894,9 @@ namespace FIUReporting.Classes
                                     string accountRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "BranchRefNum")
+                                        if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = eleName.Value.ToString();
+                                            accountRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -1959,10 +1925,9 @@ namespace FIUReporting.Classes
                                     string accountRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "BranchRefNum")
+                                        if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = eleName.Value.ToString();
+                                            accountRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -1991,10 +1956,9 @@ namespace FIUReporting.Classes
                                     string accountRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "BranchRefNum")
+                                        if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = eleName.Value.ToString();
+                                            accountRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -2023,10 +1987,9 @@ namespace FIUReporting.Classes
                                     string accountRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "BranchRefNum")
+                                        if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = eleName.Value.ToString();
+                                            accountRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -2056,10 +2019,9 @@ namespace FIUReporting.Classes
                                     int counter = 0;
                                     foreach (XElement ele in query.ElementAt(0).Parent.Elements())
                                     {
-                                        var eleName = ele;
-                                        if (eleName.Name.LocalName == "CurrencySerialNum")
+                                        if (ele.Name.LocalName == "CurrencySerialNum")
                                         {
-                                            transactionIDValue = eleName.Value.ToString();
+                                            transactionIDValue = ele.Value.ToString();
                                             counter++;
                                             break;
                                         }
@@ -2280,9 +2242,7 @@ namespace FIUReporting.Classes
             // CumulativeDebitTurnover. The part after the last '#' must start with the name
             // itself; a leading space makes the first word empty, and the given tag name is
             // returned.
-            string returnValue = xeleName;
-            string DescriptionValue = Description;
-            var strTagVal = DescriptionValue.Split('#').Last();
+            var strTagVal = Description.Split('#').Last();
             var CumulativeType = strTagVal.Split(' ').First();
             if (CumulativeType == "CumulativeCreditTurnover" ||
                             CumulativeType == "CumulativeDebitTurnover" ||
@@ -2292,7 +2252,7 @@ namespace FIUReporting.Classes
                 return CumulativeType;
             }
 
-            return returnValue;
+            return xeleName;
 
         }
 
@@ -2523,7 +2483,6 @@ namespace FIUReporting.Classes
         //Used to generate DQR Error in the Html format file
         private void FunPriDQRValidation(string ParamStrXmlFile, string ParamStrXSLTFile, string ParamStrOutputFile)
         {
-            TextWriter sw = null;
             using (MemoryStream ms = new MemoryStream())
             using (FileStream sFile = new FileStream(ParamStrXmlFile, FileMode.Open))
             using (XmlReader Xr = XmlReader.Create(sFile))
@@ -2537,9 +2496,6 @@ namespace FIUReporting.Classes
                 // output file.
                 xslt.Transform(Xr, null, ms);
                 ms.Seek(0, SeekOrigin.Begin);
-                sw = new StreamWriter(ms);
-                System.Xml.IXmlLineInfo xmlLineInfo = (System.Xml.IXmlLineInfo)Xr;
-                var lineNumber = xmlLineInfo.LineNumber;
                 // ToArray returns just the bytes the transform wrote.
                 File.WriteAllBytes(ParamStrOutputFile, ms.ToArray());
 
@@ -2583,9 +2539,7 @@ namespace FIUReporting.Classes
         /// </summary>
         private List<string> GetParenttagList(IEnumerable<ClsMapping> lstClsDocument)
         {
-            List<string> obj = new List<string>();
-            obj = lstClsDocument.Select(p => p.PropPubStrParentTag).ToList().Distinct().ToList();
-            return obj;
+            return lstClsDocument.Select(p => p.PropPubStrParentTag).Distinct().ToList();
 
         }
 
