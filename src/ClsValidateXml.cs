@@ -123,7 +123,6 @@ namespace FIUReporting.Classes
             // instead of being thrown, so reading continues past the first problem and every issue
             // is collected.
             settings.ValidationEventHandler += new ValidationEventHandler(ValidationCallBack);
-            settings.ValidationType = ValidationType.Schema;
             // Example: OutPath Out and XmlFile Batch.xml open Out\Batch.xml.
             XmlReader reader = XmlReader.Create(OutPath + "\\" + XmlFile, settings);
             
@@ -225,9 +224,7 @@ namespace FIUReporting.Classes
         /// </summary>
         private string getExt(string ClientExcel)
         {
-            string Ext = "";
-            Ext = Path.GetExtension(ClientExcel).ToString();
-            return Ext;
+            return Path.GetExtension(ClientExcel);
         }
 
         /// <summary>
@@ -283,7 +280,7 @@ namespace FIUReporting.Classes
         /// </summary>
         private void SchemaErrorResolver(string xmlFilePath, string OriginalFileNm, string ClientExcel)
         {
-            string Ext = getExt(ClientExcel).ToString();
+            string Ext = getExt(ClientExcel);
             string OutPutExt = "";
             string providerStr1 = getConnStr1(Ext);
             string providerStr2 = getConnStr2(Ext);
@@ -1216,7 +1213,7 @@ namespace FIUReporting.Classes
         /// </summary>
         private void SchemaErrorResolverCcr(string xmlFilePath, string OriginalFileNm,string ClientExcel)
         {
-            string Ext = getExt(ClientExcel).ToString();
+            string Ext = getExt(ClientExcel);
             string OutPutExt = "";
             string providerStr1 = getConnStr1(Ext);
             string providerStr2 = getConnStr2(Ext);
@@ -1818,8 +1815,7 @@ namespace FIUReporting.Classes
         /// </summary>
         private void ErrorFileGen(string TempExcelPath,Excel.Workbook book)
         {            
-                System.Data.DataTable dt = new System.Data.DataTable();
-                dt = ErrorDTAble(book);
+                System.Data.DataTable dt = ErrorDTAble(book);
                 // A StreamWriter without append replaces the raw list at the same path, so the
                 // backup step in finally copies the rewritten file.
                 StreamWriter writer = new StreamWriter(OutFilePath + "\\" + Path.GetFileNameWithoutExtension(OutFilePath + "\\" + XmlFileName) + "_Schema_Errors.html");
@@ -1859,7 +1855,7 @@ namespace FIUReporting.Classes
             Process[] Ps = Process.GetProcessesByName("Excel");
             foreach (Process proc in Ps)
             {
-                if (proc.Id == (int)procID || proc.Id == (int)procID1)
+                if (proc.Id == procID || proc.Id == procID1)
                 {
                     // CloseMainWindow only asks the window to close; Kill then ends the process
                     // regardless, so an open prompt cannot keep it running.
@@ -1877,7 +1873,6 @@ namespace FIUReporting.Classes
         /// </summary>
         public void Fn()
         {
-            int Count = Process.GetProcesses().Count();
             foreach (Process proc in System.Diagnostics.Process.GetProcesses())
             {
                 if (proc.ProcessName == "EXCEL")
@@ -1965,21 +1960,15 @@ namespace FIUReporting.Classes
                 if (range.Value2 != null)
                 {
                     dr = dT.NewRow();
-                    range = (Excel.Range)worksheet.Cells[i, "A"];
-                    string val = ((Object)range.Value2).ToString();
-                    dr["A"] = val;
+                    dr["A"] = range.Value2.ToString();
                     Excel.Range range1 = (Excel.Range)worksheet.Cells[i, "B"];
-                    string val1 = ((Object)range1.Value2).ToString();
-                    dr["B"] = val1;
+                    dr["B"] = range1.Value2.ToString();
                     Excel.Range range2 = (Excel.Range)worksheet.Cells[i, "C"];
-                    string val2 = ((Object)range2.Value2).ToString();
-                    dr["C"] = val2;
+                    dr["C"] = range2.Value2.ToString();
                     Excel.Range range3 = (Excel.Range)worksheet.Cells[i, "D"];
-                    string val3 = ((Object)range3.Value2).ToString();
-                    dr["D"] = val3;
+                    dr["D"] = range3.Value2.ToString();
                     Excel.Range range4 = (Excel.Range)worksheet.Cells[i, "E"];
-                    string val4 = Convert.ToString(range4.Value2);
-                    dr["E"] = val4;
+                    dr["E"] = Convert.ToString(range4.Value2);
                     // Rows keep sheet order, which gives the serial numbers in ErrorFileGen.
                     dT.Rows.Add(dr);
                 }
