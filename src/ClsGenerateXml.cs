@@ -278,11 +278,11 @@ namespace FIUReporting.Classes
                 // top-level elements are not carried over.
                 XElement extractReorderSourceData = (from xForm in reorderSourceData.Root.Elements()
                                                      select xForm).First();
-                XDocument extractReorderSourceData2 = new XDocument();
-                extractReorderSourceData2.Add(extractReorderSourceData);
-                XDocument reorderSourceData3 = new XDocument();
-                reorderSourceData3.Add(new ClsDataSetExt().InitXDoc(ReportId).ReorderXDocByDSOrdinal(DSSchemaReportWise, extractReorderSourceData2.Root));
-                reorderSourceData3.Save(OutputFolderPath + "\\" + OutputFileName + ".xml");
+                XDocument reportDocument = new XDocument();
+                reportDocument.Add(extractReorderSourceData);
+                XDocument reorderedDocument = new XDocument();
+                reorderedDocument.Add(new ClsDataSetExt().InitXDoc(ReportId).ReorderXDocByDSOrdinal(DSSchemaReportWise, reportDocument.Root));
+                reorderedDocument.Save(OutputFolderPath + "\\" + OutputFileName + ".xml");
 
                 // The previous DQR report is deleted first, so an old report cannot be read as
                 // this run's result.
@@ -337,13 +337,13 @@ namespace FIUReporting.Classes
 
                 // The XML is checked against the report's XSD in the given namespace. The run
                 // continues to the data-quality step only when ValidateXml returns true.
-                bool isSaveRequired = ValXml.ValidateXml(OutputFolderPath, OutputFileName + ".xml", strFilePath, "http://www.tempuri.com/test_xsd.xsd", BGWorker, OutputXmlCopyName, InputFilePath, ReportId);
+                bool isSchemaValid = ValXml.ValidateXml(OutputFolderPath, OutputFileName + ".xml", strFilePath, "http://www.tempuri.com/test_xsd.xsd", BGWorker, OutputXmlCopyName, InputFilePath, ReportId);
 
                 //Remove the namespace
-                XDocument removeName = RemoveNamespace(XDocument.Load(OutputFolderPath + "\\" + OutputFileName + ".xml"));
-                removeName.Save(OutputFolderPath + "\\" + OutputFileName + ".xml");
+                XDocument withoutNamespace = RemoveNamespace(XDocument.Load(OutputFolderPath + "\\" + OutputFileName + ".xml"));
+                withoutNamespace.Save(OutputFolderPath + "\\" + OutputFileName + ".xml");
 
-                if (!isSaveRequired)
+                if (!isSchemaValid)
                 {
                     return;
                 }
@@ -497,19 +497,19 @@ namespace FIUReporting.Classes
         private void GetDqrExcel(string xmlFilePath, string OriginalFileNm, string ClientExcel, string OutputFolderPath, string outcpy, string timestmp)
         {
             String errorexcel = OutputFolderPath + "\\DQRErrorExcel" + DateTime.Now.ToString("dd_MM-yy_hh_mm_ss") + ".xls";
-            string g = DateTime.Now.ToString("dd_MM-yy_hh_mm_ss");
+            string fileTimeStamp = DateTime.Now.ToString("dd_MM-yy_hh_mm_ss");
             // Excel opens this HTML file as a workbook whose only sheet is named after the file,
             // cut to Excel's 31-character limit. "New Microsoft Office Excel 97-2003 Worksheet"
             // plus the timestamp becomes "New Microsoft Office Excel 97-2", which is the name
             // looked up below. Changing this prefix changes the sheet name.
-            string TempExcelPath = OutputFolderPath + "\\New Microsoft Office Excel 97-2003 Worksheet" + g + ".xls";
+            string TempExcelPath = OutputFolderPath + "\\New Microsoft Office Excel 97-2003 Worksheet" + fileTimeStamp + ".xls";
 
             //Read contents of output html file
-            var vv = "<?xml version=\"1.0\" encoding=\"utf-8\"?>";
+            var xmlDeclaration = "<?xml version=\"1.0\" encoding=\"utf-8\"?>";
             var text = File.ReadAllText(OriginalFileNm);
 
             //Replace contents of output html file and write to another copy of output html file
-            var output = text.Replace(vv, "");
+            var output = text.Replace(xmlDeclaration, "");
             // Stripping the declaration leaves the DQR report as bare HTML table markup. The file
             // is rewritten in place, so the report keeps this form afterwards.
             File.WriteAllText(OriginalFileNm, output);
@@ -529,7 +529,7 @@ namespace FIUReporting.Classes
             // second-resolution name already exists.
             File.Copy(ClientExcel, InputClientExcel);
 
-            string valueCal = "";
+            string reportSerialNum = "";
 
             Microsoft.Office.Interop.Excel.ApplicationClass eobj = null;
             Microsoft.Office.Interop.Excel.ApplicationClass eClient = null;
@@ -579,14 +579,10 @@ namespace FIUReporting.Classes
                     {
 
                         //Start:Converts line number from xml to its corresponding xml tag
-                        var Value = x.Value2.ToString();
                         // The XML line is the text after the first ':' up to the next space; for a
                         // position of the form "a:57 b" it is 57. Position text without ':' makes
                         // the index throw, which ends the whole loop in the catch below.
-                        string[] sampxml = Value.Split(':');
-                        string xx = sampxml[1].ToString();
-                        string[] actualLine = xx.Split(' ');
-                        string ActualLineNumber = actualLine[0].ToString();
+                        string ActualLineNumber = x.Value2.ToString().Split(':')[1].Split(' ')[0];
 
                         z = (Range)sheet.Cells[i, "E"];
 
@@ -790,15 +786,15 @@ namespace FIUReporting.Classes
                                     {
                                         if (ele.Name.LocalName == "ReportSerialNum")
                                         {
-                                            valueCal = ele.Value.ToString();
+                                            reportSerialNum = ele.Value.ToString();
                                             break;
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     // Data rows in the client sheets start at row 6, and the
                                     // search stops at row 1000. When no trimmed cell in column B
-                                    // equals the serial number, countIII stays empty, and so does
+                                    // equals the serial number, rowNumber stays empty, and so does
                                     // column F. Duplicate serial numbers resolve to the first row.
                                     for (int m = 6; m <= 1000; m++)
                                     {
@@ -806,9 +802,9 @@ namespace FIUReporting.Classes
 
                                         if (range.Value2 != null)
                                         {
-                                            if (valueCal == range.Value2.ToString().Trim())
+                                            if (reportSerialNum == range.Value2.ToString().Trim())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
@@ -819,9 +815,9 @@ namespace FIUReporting.Classes
                                     // which has one element per tag name with the letter as its
                                     // text. A tag absent from the file gives an empty letter,
                                     // written as "Tag()".
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFRPT.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFRPT.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "SuspicionDetails")
                                 {
@@ -829,30 +825,30 @@ namespace FIUReporting.Classes
                                     {
                                         if (ele.Name.LocalName == "ReportSerialNum")
                                         {
-                                            valueCal = ele.Value.ToString();
+                                            reportSerialNum = ele.Value.ToString();
                                             break;
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFRPT.Cells[m, "B"];
 
                                         if (range.Value2 != null)
                                         {
-                                            if (valueCal == range.Value2.ToString().Trim())
+                                            if (reportSerialNum == range.Value2.ToString().Trim())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "ARFRPT";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFRPT.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFRPT.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "AccountDetails")
                                 {
@@ -866,7 +862,7 @@ namespace FIUReporting.Classes
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFACC.Cells[m, "D"];
@@ -874,7 +870,7 @@ namespace FIUReporting.Classes
                                         {
                                             if (valueAccount == range.Value2.ToString().Trim())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
@@ -888,9 +884,9 @@ namespace FIUReporting.Classes
                                     // The mapping file is looked up with xelementName, which is
                                     // either the failing tag or a cumulative turnover name taken
                                     // from the description.
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFACC.xml", xelementName);
-                                    z.Value2 = xelementName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFACC.xml", xelementName);
+                                    z.Value2 = xelementName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "Branch")
                                 {
@@ -904,7 +900,7 @@ namespace FIUReporting.Classes
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
@@ -912,16 +908,16 @@ namespace FIUReporting.Classes
                                         {
                                             if (accountRef == range.Value2.ToString())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "ARFBRC";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "BranchDetails")
                                 {
@@ -935,7 +931,7 @@ namespace FIUReporting.Classes
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
@@ -943,16 +939,16 @@ namespace FIUReporting.Classes
                                         {
                                             if (accountRef == range.Value2.ToString())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "ARFBRC";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "BranchAddress")
                                 {
@@ -966,7 +962,7 @@ namespace FIUReporting.Classes
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
@@ -974,16 +970,16 @@ namespace FIUReporting.Classes
                                         {
                                             if (accountRef == range.Value2.ToString())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "ARFBRC";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "BranchPhone")
                                 {
@@ -997,7 +993,7 @@ namespace FIUReporting.Classes
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
@@ -1005,16 +1001,16 @@ namespace FIUReporting.Classes
                                         {
                                             if (accountRef == range.Value2.ToString())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "ARFBRC";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "Transaction")
                                 {
@@ -1030,7 +1026,7 @@ namespace FIUReporting.Classes
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFTRN.Cells[m, "F"];
@@ -1038,22 +1034,22 @@ namespace FIUReporting.Classes
                                         {
                                             if (transactionIDValueS == range.Value2.ToString())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "ARFTRN";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFTRN.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFTRN.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
                                     if (counterS == 0)
                                     {
                                         y.Value2 = "      ";//for other transaction types having batch details in error files
                                     }
                                     else
                                     {
-                                        y.Value2 = countIII;
+                                        y.Value2 = rowNumber;
                                     }
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "ProductTransaction")
@@ -1070,7 +1066,7 @@ namespace FIUReporting.Classes
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFTRN.Cells[m, "F"];
@@ -1078,22 +1074,22 @@ namespace FIUReporting.Classes
                                         {
                                             if (transactionIDValueS == range.Value2.ToString())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "ARFTRN";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFTRN.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFTRN.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
                                     if (counterS == 0)
                                     {
                                         y.Value2 = "      ";//for other transaction types having batch details in error files
                                     }
                                     else
                                     {
-                                        y.Value2 = countIII;
+                                        y.Value2 = rowNumber;
                                     }
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "PersonDetails")
@@ -1118,7 +1114,7 @@ namespace FIUReporting.Classes
                                     }
                                     if (counterIndv > 0)
                                     {
-                                        string countIII = "";
+                                        string rowNumber = "";
                                         //INDIVIDUAL
                                         for (int m = 6; m <= 1000; m++)
                                         {
@@ -1127,7 +1123,7 @@ namespace FIUReporting.Classes
                                             {
                                                 if (personNameValue == range.Value2.ToString())
                                                 {
-                                                    countIII = m.ToString();
+                                                    rowNumber = m.ToString();
                                                     break;
                                                 }
                                             }
@@ -1135,22 +1131,22 @@ namespace FIUReporting.Classes
 
                                         x.Value2 = "ARFINP";
 
-                                        string columnValueebaseMapping = "";
+                                        string columnLetter = "";
 
                                         if (query.ElementAt(0).Parent.Name.LocalName == "CommunicationAddress" || query.ElementAt(0).Parent.Name.LocalName == "SecondAddress")
                                         {
-                                            columnValueebaseMapping = getAddressInpLpe(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFINP.xml", query.ElementAt(0).Name.LocalName.ToString(), query.ElementAt(0).Parent.Name.LocalName.ToString());
+                                            columnLetter = getAddressInpLpe(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFINP.xml", query.ElementAt(0).Name.LocalName.ToString(), query.ElementAt(0).Parent.Name.LocalName.ToString());
                                         }
                                         else
                                         {
-                                            columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFINP.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                            columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFINP.xml", query.ElementAt(0).Name.LocalName.ToString());
                                         }
-                                        z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                        y.Value2 = countIII;
+                                        z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                        y.Value2 = rowNumber;
                                     }
                                     else if (counterLP > 0)
                                     {
-                                        string countIII = "";
+                                        string rowNumber = "";
                                         //LEGAL PERSON
                                         for (int m = 6; m <= 1000; m++)
                                         {
@@ -1159,7 +1155,7 @@ namespace FIUReporting.Classes
                                             {
                                                 if (personNameValue == range.Value2.ToString())
                                                 {
-                                                    countIII = m.ToString();
+                                                    rowNumber = m.ToString();
                                                     break;
                                                 }
                                             }
@@ -1167,17 +1163,17 @@ namespace FIUReporting.Classes
 
                                         x.Value2 = "ARFLPE";
 
-                                        string columnValueebaseMapping = "";
+                                        string columnLetter = "";
                                         if (query.ElementAt(0).Parent.Name.LocalName == "CommunicationAddress" || query.ElementAt(0).Parent.Name.LocalName == "SecondAddress")
                                         {
-                                            columnValueebaseMapping = getAddressInpLpe(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFLPE.xml", query.ElementAt(0).Name.LocalName.ToString(), query.ElementAt(0).Parent.Name.LocalName.ToString());
+                                            columnLetter = getAddressInpLpe(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFLPE.xml", query.ElementAt(0).Name.LocalName.ToString(), query.ElementAt(0).Parent.Name.LocalName.ToString());
                                         }
                                         else
                                         {
-                                            columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFLPE.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                            columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFLPE.xml", query.ElementAt(0).Name.LocalName.ToString());
                                         }
-                                        z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                        y.Value2 = countIII;
+                                        z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                        y.Value2 = rowNumber;
                                     }
                                 }
                                 else if (query.ElementAt(0).Parent.Parent.Name.LocalName == "PersonDetails")
@@ -1202,7 +1198,7 @@ namespace FIUReporting.Classes
                                     }
                                     if (counterIndv > 0)
                                     {
-                                        string countIII = "";
+                                        string rowNumber = "";
                                         //INDIVIDUAL
                                         for (int m = 6; m <= 1000; m++)
                                         {
@@ -1211,7 +1207,7 @@ namespace FIUReporting.Classes
                                             {
                                                 if (personNameValue == range.Value2.ToString())
                                                 {
-                                                    countIII = m.ToString();
+                                                    rowNumber = m.ToString();
                                                     break;
                                                 }
                                             }
@@ -1219,21 +1215,21 @@ namespace FIUReporting.Classes
 
                                         x.Value2 = "ARFINP";
 
-                                        string columnValueebaseMapping = "";
+                                        string columnLetter = "";
                                         if (query.ElementAt(0).Parent.Name.LocalName == "CommunicationAddress" || query.ElementAt(0).Parent.Name.LocalName == "SecondAddress")
                                         {
-                                            columnValueebaseMapping = getAddressInpLpe(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFINP.xml", query.ElementAt(0).Name.LocalName.ToString(), query.ElementAt(0).Parent.Name.LocalName.ToString());
+                                            columnLetter = getAddressInpLpe(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFINP.xml", query.ElementAt(0).Name.LocalName.ToString(), query.ElementAt(0).Parent.Name.LocalName.ToString());
                                         }
                                         else
                                         {
-                                            columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFINP.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                            columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFINP.xml", query.ElementAt(0).Name.LocalName.ToString());
                                         }
-                                        z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                        y.Value2 = countIII;
+                                        z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                        y.Value2 = rowNumber;
                                     }
                                     else if (counterLP > 0)
                                     {
-                                        string countIII = "";
+                                        string rowNumber = "";
                                         //LEGAL PERSON
                                         for (int m = 6; m <= 1000; m++)
                                         {
@@ -1242,25 +1238,25 @@ namespace FIUReporting.Classes
                                             {
                                                 if (personNameValue == range.Value2.ToString())
                                                 {
-                                                    countIII = m.ToString();
+                                                    rowNumber = m.ToString();
                                                     break;
                                                 }
                                             }
                                         }
 
                                         x.Value2 = "ARFLPE";
-                                        string columnValueebaseMapping = "";
+                                        string columnLetter = "";
 
                                         if (query.ElementAt(0).Parent.Name.LocalName == "CommunicationAddress" || query.ElementAt(0).Parent.Name.LocalName == "SecondAddress")
                                         {
-                                            columnValueebaseMapping = getAddressInpLpe(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFLPE.xml", query.ElementAt(0).Name.LocalName.ToString(), query.ElementAt(0).Parent.Name.LocalName.ToString());
+                                            columnLetter = getAddressInpLpe(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFLPE.xml", query.ElementAt(0).Name.LocalName.ToString(), query.ElementAt(0).Parent.Name.LocalName.ToString());
                                         }
                                         else
                                         {
-                                            columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFLPE.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                            columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\ARFLPE.xml", query.ElementAt(0).Name.LocalName.ToString());
                                         }
-                                        z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                        y.Value2 = countIII;
+                                        z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                        y.Value2 = rowNumber;
                                     }
                                 }
                                 // DisplayAlerts is off so that SaveAs can overwrite the file saved
@@ -1277,22 +1273,21 @@ namespace FIUReporting.Classes
                                 // '#' selects the rule, and the part before the first '#' carries
                                 // the name or account number.
                                 range1 = (Microsoft.Office.Interop.Excel.Range)sheet.Cells[i, "C"];
-                                var m1 = (range1.Value2).ToString().Trim();//DQR/KVR error in DESCRIPTION COLUMN OF THE ERROR FILE
+                                var description = range1.Value2.ToString().Trim();//DQR/KVR error in DESCRIPTION COLUMN OF THE ERROR FILE
 
-                                string[] m2 = m1.Split('#');
-                                string m3 = m2.Last().Trim();
+                                string[] descriptionParts = description.Split('#');
+                                string message = descriptionParts.Last().Trim();
                                 // Messages are matched word for word. Different wording from the
                                 // XSLT sends the row to the final branch, which empties its
                                 // location cells.
-                                if (m3 == "For every legal person with Relation flag as 'A' there should be at least one individual person record with Relation flag as 'B'(Authorised signatory)")
+                                if (message == "For every legal person with Relation flag as 'A' there should be at least one individual person record with Relation flag as 'B'(Authorised signatory)")
                                 {
-                                    string[] m4 = m1.Split('#');
-                                    string m5 = m4.First().Trim();
+                                    string prefix = descriptionParts.First().Trim();
                                     //Replacing the error file description with the actual name associated in excel template to arrive at the row no. and cell no.
-                                    string PersonNameValue = m5.Substring(7);
+                                    string PersonNameValue = prefix.Substring(7);
                                     x.Value2 = "ARFLPE";
 
-                                    string countIII = "";
+                                    string rowNumber = "";
 
                                     for (int f = 6; f <= 1000; f++)
                                     {
@@ -1301,23 +1296,22 @@ namespace FIUReporting.Classes
                                         {
                                             if (PersonNameValue == range.Value2.ToString())
                                             {
-                                                countIII = f.ToString();
+                                                rowNumber = f.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     z.Value2 = "RelationFlag(G)";
-                                    y.Value2 = countIII;
+                                    y.Value2 = rowNumber;
                                 }
-                                else if (m3 == "Account should have at least one account holder")
+                                else if (message == "Account should have at least one account holder")
                                 {
-                                    string[] m4 = m1.Split('#');
-                                    string m5 = m4.First().Trim();
+                                    string prefix = descriptionParts.First().Trim();
                                     //Replacing the error file description with the actual name associated in excel template to arrive at the row no. and cell no.
-                                    string PersonNameValue = m5.Substring(7);
-                                    string countIII1 = "";
-                                    string countIII = "";
+                                    string PersonNameValue = prefix.Substring(7);
+                                    string inpRowNumber = "";
+                                    string rowNumber = "";
 
                                     // The holder is searched on ARFINP first, and on ARFLPE only
                                     // when no individual row matches. A name on both sheets is
@@ -1329,12 +1323,12 @@ namespace FIUReporting.Classes
                                         {
                                             if (PersonNameValue == range.Value2.ToString())
                                             {
-                                                countIII1 = f.ToString();
+                                                inpRowNumber = f.ToString();
                                                 break;
                                             }
                                         }
                                     }
-                                    if (countIII1 == "")
+                                    if (inpRowNumber == "")
                                     {
                                         for (int f = 6; f <= 1000; f++)
                                         {
@@ -1343,7 +1337,7 @@ namespace FIUReporting.Classes
                                             {
                                                 if (PersonNameValue == range.Value2.ToString())
                                                 {
-                                                    countIII = f.ToString();
+                                                    rowNumber = f.ToString();
                                                     break;
                                                 }
                                             }
@@ -1351,49 +1345,48 @@ namespace FIUReporting.Classes
 
                                         x.Value2 = "ARFLPE";
                                         z.Value2 = "RelationFlag(G)";
-                                        y.Value2 = countIII;
+                                        y.Value2 = rowNumber;
                                     }
                                     else
                                     {
                                         x.Value2 = "ARFINP";
                                         z.Value2 = "RelationFlag(G)";
-                                        y.Value2 = countIII1;
+                                        y.Value2 = inpRowNumber;
                                     }
                                 }
-                                else if (m3 == "Transaction amount with DebitCredit flag set as C should be less than or equal to CumulativeCreditTurnover" ||
-                                    m3 == "Transaction amount with DebitCredit flag set as D should be less than or equal to CumulativeDebitTurnover" ||
-                                    m3 == "Cash transaction amount with DebitCredit flag set as C should be less than or equal to CumulativeCashDepositTurnover" ||
-                                    m3 == "Cash transaction amount with DebitCredit flag set as D should be less than or equal to CumulativeCashWithdrawalTurnover")
+                                else if (message == "Transaction amount with DebitCredit flag set as C should be less than or equal to CumulativeCreditTurnover" ||
+                                    message == "Transaction amount with DebitCredit flag set as D should be less than or equal to CumulativeDebitTurnover" ||
+                                    message == "Cash transaction amount with DebitCredit flag set as C should be less than or equal to CumulativeCashDepositTurnover" ||
+                                    message == "Cash transaction amount with DebitCredit flag set as D should be less than or equal to CumulativeCashWithdrawalTurnover")
                                 {
                                     // Each turnover rule points at a fixed ARFACC column: credit
                                     // K, debit L, cash deposit M, cash withdrawal N.
                                     string xeleName = "";
-                                    if (m3 == "Transaction amount with DebitCredit flag set as C should be less than or equal to CumulativeCreditTurnover")
+                                    if (message == "Transaction amount with DebitCredit flag set as C should be less than or equal to CumulativeCreditTurnover")
                                     {
                                         xeleName = "CumulativeCreditTurnover(K)";
                                     }
-                                    else if (m3 == "Transaction amount with DebitCredit flag set as D should be less than or equal to CumulativeDebitTurnover")
+                                    else if (message == "Transaction amount with DebitCredit flag set as D should be less than or equal to CumulativeDebitTurnover")
                                     {
                                         xeleName = "CumulativeDebitTurnover(L)";
                                     }
 
-                                    else if (m3 == "Cash transaction amount with DebitCredit flag set as C should be less than or equal to CumulativeCashDepositTurnover")
+                                    else if (message == "Cash transaction amount with DebitCredit flag set as C should be less than or equal to CumulativeCashDepositTurnover")
                                     {
                                         xeleName = "CumulativeCashDepositTurnover(M)";
                                     }
-                                    else if (m3 == "Cash transaction amount with DebitCredit flag set as D should be less than or equal to CumulativeCashWithdrawalTurnover")
+                                    else if (message == "Cash transaction amount with DebitCredit flag set as D should be less than or equal to CumulativeCashWithdrawalTurnover")
                                     {
                                         xeleName = "CumulativeCashWithdrawalTurnover(N)";
                                     }
 
-                                    string[] m4 = m1.Split('#');
-                                    string m5 = m4.First().Trim();
+                                    string prefix = descriptionParts.First().Trim();
                                     //Replacing the error file description with the actual name associated in excel template to arrive at the row no. and cell no.
-                                    String AccountValue = m5.Substring(7);
+                                    String AccountValue = prefix.Substring(7);
                                     x.Value2 = "ARFACC";
 
 
-                                    string countIII = "";
+                                    string rowNumber = "";
 
                                     for (int f = 6; f <= 1000; f++)
                                     {
@@ -1402,14 +1395,14 @@ namespace FIUReporting.Classes
                                         {
                                             if (AccountValue == range.Value2.ToString())
                                             {
-                                                countIII = f.ToString();
+                                                rowNumber = f.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     z.Value2 = xeleName;
-                                    y.Value2 = countIII;
+                                    y.Value2 = rowNumber;
                                 }
                                 else
                                 {
@@ -1545,9 +1538,9 @@ namespace FIUReporting.Classes
 
                 // A companion folder named after the saved file with a _files suffix is removed if
                 // present.
-                if (System.IO.Directory.Exists(OutputFolderPath + "\\DQRErrorExcel" + g + "_files"))
+                if (System.IO.Directory.Exists(OutputFolderPath + "\\DQRErrorExcel" + fileTimeStamp + "_files"))
                 {
-                    System.IO.Directory.Delete(OutputFolderPath + "\\DQRErrorExcel" + g + "_files", true);
+                    System.IO.Directory.Delete(OutputFolderPath + "\\DQRErrorExcel" + fileTimeStamp + "_files", true);
                 }
             }
             
@@ -1576,15 +1569,15 @@ namespace FIUReporting.Classes
         private void GetCcrDqrExcel(string xmlFilePath, string OriginalFileNm, string ClientExcel, string OutputFolderPath, string outcpy, string timestmp)
         {
             String errorexcel = OutputFolderPath + "\\DQRErrorExcel" + DateTime.Now.ToString("dd_MM-yy_hh_mm_ss") + ".xls";
-            string g = DateTime.Now.ToString("dd_MM-yy_hh_mm_ss");
-            string TempExcelPath = OutputFolderPath + "\\New Microsoft Office Excel 97-2003 Worksheet" + g + ".xls";
+            string fileTimeStamp = DateTime.Now.ToString("dd_MM-yy_hh_mm_ss");
+            string TempExcelPath = OutputFolderPath + "\\New Microsoft Office Excel 97-2003 Worksheet" + fileTimeStamp + ".xls";
 
             //Read contents of output html file
-            var vv = "<?xml version=\"1.0\" encoding=\"utf-8\"?>";
+            var xmlDeclaration = "<?xml version=\"1.0\" encoding=\"utf-8\"?>";
             var text = File.ReadAllText(OriginalFileNm);
 
             //Replace contents of output html file and write to another copy of output html file
-            var output = text.Replace(vv, "");
+            var output = text.Replace(xmlDeclaration, "");
             File.WriteAllText(OriginalFileNm, output);
 
 
@@ -1594,7 +1587,7 @@ namespace FIUReporting.Classes
             File.Copy(OriginalFileNm, TempExcelPath, true);
             File.Copy(ClientExcel, InputClientExcel);
 
-            string valueCal = "";
+            string reportSerialNum = "";
 
             Microsoft.Office.Interop.Excel.ApplicationClass eobj = null;
             Microsoft.Office.Interop.Excel.ApplicationClass eClient = null;
@@ -1638,11 +1631,7 @@ namespace FIUReporting.Classes
                     {
 
                         //Start:Converts line number from xml to its corresponding xml tag
-                        var Value = x.Value2.ToString();
-                        string[] sampxml = Value.Split(':');
-                        string xx = sampxml[1].ToString();
-                        string[] actualLine = xx.Split(' ');
-                        string ActualLineNumber = actualLine[0].ToString();
+                        string ActualLineNumber = x.Value2.ToString().Split(':')[1].Split(' ')[0];
 
                         y = (Range)sheet.Cells[i, "F"];
                         z = (Range)sheet.Cells[i, "E"];
@@ -1833,30 +1822,30 @@ namespace FIUReporting.Classes
                                     {
                                         if (ele.Name.LocalName == "ReportSerialNum")
                                         {
-                                            valueCal = ele.Value.ToString();
+                                            reportSerialNum = ele.Value.ToString();
                                             break;
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFRPT.Cells[m, "B"];
 
                                         if (range.Value2 != null)
                                         {
-                                            if (valueCal == range.Value2.ToString().Trim())
+                                            if (reportSerialNum == range.Value2.ToString().Trim())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "CRFRPT";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFRPT.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFRPT.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "ReportSummary")
                                 {
@@ -1864,30 +1853,30 @@ namespace FIUReporting.Classes
                                     {
                                         if (ele.Name.LocalName == "ReportSerialNum")
                                         {
-                                            valueCal = ele.Value.ToString();
+                                            reportSerialNum = ele.Value.ToString();
                                             break;
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFRPT.Cells[m, "B"];
 
                                         if (range.Value2 != null)
                                         {
-                                            if (valueCal == range.Value2.ToString().Trim())
+                                            if (reportSerialNum == range.Value2.ToString().Trim())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "CRFRPT";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFRPT.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFRPT.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "Branch")
                                 {
@@ -1901,7 +1890,7 @@ namespace FIUReporting.Classes
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
@@ -1909,16 +1898,16 @@ namespace FIUReporting.Classes
                                         {
                                             if (accountRef == range.Value2.ToString())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "CRFBRC";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "BranchDetails")
                                 {
@@ -1932,7 +1921,7 @@ namespace FIUReporting.Classes
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
@@ -1940,16 +1929,16 @@ namespace FIUReporting.Classes
                                         {
                                             if (accountRef == range.Value2.ToString())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "CRFBRC";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "BranchAddress")
                                 {
@@ -1963,7 +1952,7 @@ namespace FIUReporting.Classes
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
@@ -1971,16 +1960,16 @@ namespace FIUReporting.Classes
                                         {
                                             if (accountRef == range.Value2.ToString())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "CRFBRC";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "BranchPhone")
                                 {
@@ -1994,7 +1983,7 @@ namespace FIUReporting.Classes
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
@@ -2002,16 +1991,16 @@ namespace FIUReporting.Classes
                                         {
                                             if (accountRef == range.Value2.ToString())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "CRFBRC";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFBRC.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "TransactionDetails")
                                 {
@@ -2027,7 +2016,7 @@ namespace FIUReporting.Classes
                                         }
                                     }
 
-                                    string countIII = "";
+                                    string rowNumber = "";
                                     for (int m = 6; m <= 1000; m++)
                                     {
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFTRN.Cells[m, "D"];
@@ -2035,16 +2024,16 @@ namespace FIUReporting.Classes
                                         {
                                             if (transactionIDValue == range.Value2.ToString())
                                             {
-                                                countIII = m.ToString();
+                                                rowNumber = m.ToString();
                                                 break;
                                             }
                                         }
                                     }
 
                                     x.Value2 = "CRFTRN";
-                                    string columnValueebaseMapping = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFTRN.xml", query.ElementAt(0).Name.LocalName.ToString());
-                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnValueebaseMapping + ")";
-                                    y.Value2 = countIII;
+                                    string columnLetter = GetcolumnName(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\" + ConfigurationManager.AppSettings["Path"] + "\\Column Mapping\\CRFTRN.xml", query.ElementAt(0).Name.LocalName.ToString());
+                                    z.Value2 = query.ElementAt(0).Name.LocalName + "(" + columnLetter + ")";
+                                    y.Value2 = rowNumber;
                                 }
                                 eobj.DisplayAlerts = false;
                                 book.SaveAs(errorexcel, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, false, Type.Missing, Type.Missing, Type.Missing);
@@ -2141,9 +2130,9 @@ namespace FIUReporting.Classes
                 }
 
 
-                if (System.IO.Directory.Exists(OutputFolderPath + "\\DQRErrorExcel" + g + "_files"))
+                if (System.IO.Directory.Exists(OutputFolderPath + "\\DQRErrorExcel" + fileTimeStamp + "_files"))
                 {
-                    System.IO.Directory.Delete(OutputFolderPath + "\\DQRErrorExcel" + g + "_files", true);
+                    System.IO.Directory.Delete(OutputFolderPath + "\\DQRErrorExcel" + fileTimeStamp + "_files", true);
                 }
             }
 
@@ -2173,12 +2162,12 @@ namespace FIUReporting.Classes
         {
             // Each instance's window handle is turned into its process id, and only processes with
             // those ids are killed, leaving other Excel windows open.
-            int lpdwProcessId1 = eobj.Application.Hwnd;
-            int lpdwProcessId2 = eClient.Application.Hwnd;
+            int excelHwnd = eobj.Application.Hwnd;
+            int clientHwnd = eClient.Application.Hwnd;
             uint ProcessID1;
-            GetWindowThreadProcessId((IntPtr)lpdwProcessId1, out ProcessID1);
+            GetWindowThreadProcessId((IntPtr)excelHwnd, out ProcessID1);
             uint ProcessID2;
-            GetWindowThreadProcessId((IntPtr)lpdwProcessId2, out ProcessID2);
+            GetWindowThreadProcessId((IntPtr)clientHwnd, out ProcessID2);
             Process[] AllProcesses = Process.GetProcessesByName("Excel");
 
             // check to kill the right process
