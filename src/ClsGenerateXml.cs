@@ -422,7 +422,7 @@ namespace FIUReporting.Classes
         }
 
         //Method is used to Load data into a table based on the sheet generated for error
-        private DataTable ErrorDTAble(Workbook book)
+        private DataTable ErrorDataTable(Workbook book)
         {
             // Columns A to F mirror the error sheet after mapping: severity, type, description,
             // sheet name, tag with column letter, and row number.
@@ -473,7 +473,7 @@ namespace FIUReporting.Classes
         //Method is used to generate error in the Html file
         private void ErrorFileGenDQR(string TempExcelPath, string OriginalFileNm, Workbook book)
         {
-            DataTable dtErrors = ErrorDTAble(book);
+            DataTable dtErrors = ErrorDataTable(book);
 
             StreamWriter streamWriter = new StreamWriter(OriginalFileNm);
 
@@ -890,12 +890,12 @@ namespace FIUReporting.Classes
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "Branch")
                                 {
-                                    string accountRef = "";
+                                    string branchRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Elements())
                                     {
                                         if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = ele.Value.ToString();
+                                            branchRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -906,7 +906,7 @@ namespace FIUReporting.Classes
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
                                         if (range.Value2 != null)
                                         {
-                                            if (accountRef == range.Value2.ToString())
+                                            if (branchRef == range.Value2.ToString())
                                             {
                                                 rowNumber = m.ToString();
                                                 break;
@@ -921,12 +921,12 @@ namespace FIUReporting.Classes
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "BranchDetails")
                                 {
-                                    string accountRef = "";
+                                    string branchRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Elements())
                                     {
                                         if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = ele.Value.ToString();
+                                            branchRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -937,7 +937,7 @@ namespace FIUReporting.Classes
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
                                         if (range.Value2 != null)
                                         {
-                                            if (accountRef == range.Value2.ToString())
+                                            if (branchRef == range.Value2.ToString())
                                             {
                                                 rowNumber = m.ToString();
                                                 break;
@@ -952,12 +952,12 @@ namespace FIUReporting.Classes
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "BranchAddress")
                                 {
-                                    string accountRef = "";
+                                    string branchRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Parent.Elements())
                                     {
                                         if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = ele.Value.ToString();
+                                            branchRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -968,7 +968,7 @@ namespace FIUReporting.Classes
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
                                         if (range.Value2 != null)
                                         {
-                                            if (accountRef == range.Value2.ToString())
+                                            if (branchRef == range.Value2.ToString())
                                             {
                                                 rowNumber = m.ToString();
                                                 break;
@@ -983,12 +983,12 @@ namespace FIUReporting.Classes
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "BranchPhone")
                                 {
-                                    string accountRef = "";
+                                    string branchRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Parent.Elements())
                                     {
                                         if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = ele.Value.ToString();
+                                            branchRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -999,7 +999,7 @@ namespace FIUReporting.Classes
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
                                         if (range.Value2 != null)
                                         {
-                                            if (accountRef == range.Value2.ToString())
+                                            if (branchRef == range.Value2.ToString())
                                             {
                                                 rowNumber = m.ToString();
                                                 break;
@@ -1546,7 +1546,7 @@ namespace FIUReporting.Classes
             
         }
 
-        public void Fn(string Lst)
+        public void KillErrorExcelProcesses()
         {
             // This kills every Excel process whose main window title contains ErrorExcel,
             // whichever program started it.
@@ -1880,12 +1880,12 @@ namespace FIUReporting.Classes
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "Branch")
                                 {
-                                    string accountRef = "";
+                                    string branchRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Elements())
                                     {
                                         if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = ele.Value.ToString();
+                                            branchRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -1896,7 +1896,7 @@ namespace FIUReporting.Classes
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
                                         if (range.Value2 != null)
                                         {
-                                            if (accountRef == range.Value2.ToString())
+                                            if (branchRef == range.Value2.ToString())
                                             {
                                                 rowNumber = m.ToString();
                                                 break;
@@ -1911,12 +1911,12 @@ namespace FIUReporting.Classes
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "BranchDetails")
                                 {
-                                    string accountRef = "";
+                                    string branchRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Elements())
                                     {
                                         if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = ele.Value.ToString();
+                                            branchRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -1927,7 +1927,7 @@ namespace FIUReporting.Classes
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
                                         if (range.Value2 != null)
                                         {
-                                            if (accountRef == range.Value2.ToString())
+                                            if (branchRef == range.Value2.ToString())
                                             {
                                                 rowNumber = m.ToString();
                                                 break;
@@ -1942,12 +1942,12 @@ namespace FIUReporting.Classes
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "BranchAddress")
                                 {
-                                    string accountRef = "";
+                                    string branchRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Parent.Elements())
                                     {
                                         if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = ele.Value.ToString();
+                                            branchRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -1958,7 +1958,7 @@ namespace FIUReporting.Classes
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
                                         if (range.Value2 != null)
                                         {
-                                            if (accountRef == range.Value2.ToString())
+                                            if (branchRef == range.Value2.ToString())
                                             {
                                                 rowNumber = m.ToString();
                                                 break;
@@ -1973,12 +1973,12 @@ namespace FIUReporting.Classes
                                 }
                                 else if (query.ElementAt(0).Parent.Name.LocalName == "BranchPhone")
                                 {
-                                    string accountRef = "";
+                                    string branchRef = "";
                                     foreach (XElement ele in query.ElementAt(0).Parent.Parent.Parent.Elements())
                                     {
                                         if (ele.Name.LocalName == "BranchRefNum")
                                         {
-                                            accountRef = ele.Value.ToString();
+                                            branchRef = ele.Value.ToString();
                                             break;
                                         }
                                     }
@@ -1989,7 +1989,7 @@ namespace FIUReporting.Classes
                                         range = (Microsoft.Office.Interop.Excel.Range)sheetARFBRC.Cells[m, "C"];
                                         if (range.Value2 != null)
                                         {
-                                            if (accountRef == range.Value2.ToString())
+                                            if (branchRef == range.Value2.ToString())
                                             {
                                                 rowNumber = m.ToString();
                                                 break;
@@ -2179,17 +2179,17 @@ namespace FIUReporting.Classes
         }
 
         //Method is used to get the column name
-        private string GetcolumnName(string elememt, string sheetName)
+        private string GetcolumnName(string mappingFile, string tagName)
         {
             // The mapping file is loaded on every call. This returns the text of the first root
-            // child whose local name equals the value in sheetName, or an empty string when none
+            // child whose local name equals the value in tagName, or an empty string when none
             // does.
             string columnValue = "";
-            XDocument load = XDocument.Load(elememt);
+            XDocument load = XDocument.Load(mappingFile);
 
             foreach (XElement a in load.Root.Elements())
             {
-                if (a.Name.LocalName == sheetName)
+                if (a.Name.LocalName == tagName)
                 {
                     columnValue = a.Value.ToString();
                     break;
@@ -2199,13 +2199,13 @@ namespace FIUReporting.Classes
         }
 
         //Method is used to get the column name of a tag under an address
-        private string getAddressInpLpe(string element, string sheetname, string parentAddress)
+        private string getAddressInpLpe(string mappingFile, string tagName, string parentAddress)
         {
             // The tag is searched under every root child named parentAddress. The break leaves
             // only the inner loop, so when that address element appears more than once, a later
             // match wins.
             string columnValue = "";
-            XDocument load = XDocument.Load(element);
+            XDocument load = XDocument.Load(mappingFile);
 
             foreach (XElement a in load.Root.Elements())
             {
@@ -2213,7 +2213,7 @@ namespace FIUReporting.Classes
                 {
                     foreach (XElement b in a.Elements())
                     {
-                        if (b.Name.LocalName == sheetname)
+                        if (b.Name.LocalName == tagName)
                         {
                             columnValue = b.Value.ToString();
                             break;

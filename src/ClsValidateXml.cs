@@ -169,7 +169,7 @@ namespace FIUReporting.Classes
             // resolvers later copy, and ErrorFileGen overwrites, this exact path.
             StreamWriter writer = new StreamWriter(OutFilePath + "\\" + Path.GetFileNameWithoutExtension(OutFilePath + "\\" + XmlFileName) + "_Schema_Errors.html");
             // The header occupies row 1 of the sheet Excel builds from this table, which is why
-            // the resolvers and ErrorDTAble start at row 2.
+            // the resolvers and ErrorDataTable start at row 2.
             writer.WriteLine("<html><table border=\"1\"><tr><th></th><th>Description</th><th>Line number</th><th>Line position</th></tr>");
             foreach (ClsError x in ErrorList)
             {
@@ -294,13 +294,13 @@ namespace FIUReporting.Classes
             }
             // The stamp uses a 12-hour clock without AM or PM. It names both xlsTmpPath and the
             // _files folder removed in the finally block, so the same value must serve both.
-            string ffilename = DateTime.Now.ToString("dd_MM-yy_hh_mm_ss");
+            string fileTimeStamp = DateTime.Now.ToString("dd_MM-yy_hh_mm_ss");
             // Destination of SaveAs after each mapped row; deleted again in the finally block.
-            string xlsTmpPath = OutFilePath + "\\SchemaErrorExcel" + ffilename + ".xls";
+            string xlsTmpPath = OutFilePath + "\\SchemaErrorExcel" + fileTimeStamp + ".xls";
             // The HTML list is copied under an .xls name so that Excel opens it as a workbook.
             // Excel names the single sheet after the file name cut to 31 characters, which is why
             // the sheet is later fetched as New Microsoft Office Excel 97-2. The clock is read
-            // again here, so this stamp can differ from ffilename if the second changes between
+            // again here, so this stamp can differ from fileTimeStamp if the second changes between
             // the two calls.
             string xmlTmpPath = OutFilePath + "\\New Microsoft Office Excel 97-2003 Worksheet" + DateTime.Now.ToString("dd_MM-yy_hh_mm_ss") + ".xls";
             // Working copy of the client workbook, opened instead of the original. File.Copy fails
@@ -358,9 +358,9 @@ namespace FIUReporting.Classes
                 // Rows run from 2 because row 1 holds the header. The loop ends at the first row
                 // whose column C is empty and never goes past row 1000, so at most 999 errors are
                 // mapped.
-                for (int ScteRow = 2; ScteRow <= 1000; ScteRow++)
+                for (int errorRow = 2; errorRow <= 1000; errorRow++)
                 {
-                    aRangeSchemaErr = (Excel.Range)newSheetSchemaErr.Cells[ScteRow, "C"];
+                    aRangeSchemaErr = (Excel.Range)newSheetSchemaErr.Cells[errorRow, "C"];
                     if (aRangeSchemaErr.Value2 != null)
                     {
                         // Column C still holds the line number from write; int.Parse throws for
@@ -368,8 +368,8 @@ namespace FIUReporting.Classes
                         int lineNum = int.Parse(aRangeSchemaErr.Value2.ToString());
                         // D and E are the cells that receive the column label and the row; E is
                         // empty in the list written by write.
-                        aRangeSchemaErr1 = (Excel.Range)newSheetSchemaErr.Cells[ScteRow, "D"];
-                        aRangeSchemaErr2 = (Excel.Range)newSheetSchemaErr.Cells[ScteRow, "E"];
+                        aRangeSchemaErr1 = (Excel.Range)newSheetSchemaErr.Cells[errorRow, "D"];
+                        aRangeSchemaErr2 = (Excel.Range)newSheetSchemaErr.Cells[errorRow, "E"];
                         // The XML is loaded again for every row, with line information, so that
                         // each element can report the line on which its start tag begins.
                         var doc = XDocument.Load(xmlFilePath, LoadOptions.SetLineInfo);
@@ -1198,9 +1198,9 @@ namespace FIUReporting.Classes
                 }
                 // Removes the companion folder named after xlsTmpPath's stem plus _files, with all
                 // its contents.
-                if (Directory.Exists(OutFilePath + "\\SchemaErrorExcel" + ffilename + "_files"))
+                if (Directory.Exists(OutFilePath + "\\SchemaErrorExcel" + fileTimeStamp + "_files"))
                 {
-                    Directory.Delete(OutFilePath + "\\SchemaErrorExcel" + ffilename + "_files", true);
+                    Directory.Delete(OutFilePath + "\\SchemaErrorExcel" + fileTimeStamp + "_files", true);
                 }
             }
         }
@@ -1219,8 +1219,8 @@ namespace FIUReporting.Classes
             string providerStr2 = getConnStr2(Ext);
             // Shared stamp for the temporary workbook's name and for both _files folders removed
             // at the end.
-            string ffilename = DateTime.Now.ToString("dd_MM-yy_hh_mm_ss");
-            string xlsTmpPath = OutFilePath + "\\SchemaErrorExcel" + ffilename + ".xls";
+            string fileTimeStamp = DateTime.Now.ToString("dd_MM-yy_hh_mm_ss");
+            string xlsTmpPath = OutFilePath + "\\SchemaErrorExcel" + fileTimeStamp + ".xls";
             string xmlTmpPath = OutFilePath + "\\New Microsoft Office Excel 97-2003 Worksheet" + DateTime.Now.ToString("dd_MM-yy_hh_mm_ss") + ".xls";
             string InputClientExcelCpy = OutFilePath + "\\InputClientExcelCpy" + DateTime.Now.ToString("dd_MM_yy_hh_mm_ss") + ".xls";
             // Both copies are made outside the try block, so a copy failure skips the cleanup and
@@ -1259,14 +1259,14 @@ namespace FIUReporting.Classes
                 newSheetSchemaErr = xmlBook.Sheets["New Microsoft Office Excel 97-2"] as Excel.Worksheet;
                 // Same scan as the other resolver: rows 2 to 1000 of column C, stopping at the
                 // first empty cell.
-                for (int ScteRow = 2; ScteRow <= 1000; ScteRow++)
+                for (int errorRow = 2; errorRow <= 1000; errorRow++)
                 {
-                    aRangeSchemaErr = (Excel.Range)newSheetSchemaErr.Cells[ScteRow, "C"];
+                    aRangeSchemaErr = (Excel.Range)newSheetSchemaErr.Cells[errorRow, "C"];
                     if (aRangeSchemaErr.Value2 != null)
                     {
                         int lineNum = int.Parse(aRangeSchemaErr.Value2.ToString());
-                        aRangeSchemaErr1 = (Excel.Range)newSheetSchemaErr.Cells[ScteRow, "D"];
-                        aRangeSchemaErr2 = (Excel.Range)newSheetSchemaErr.Cells[ScteRow, "E"];
+                        aRangeSchemaErr1 = (Excel.Range)newSheetSchemaErr.Cells[errorRow, "D"];
+                        aRangeSchemaErr2 = (Excel.Range)newSheetSchemaErr.Cells[errorRow, "E"];
                         // The XML is reloaded with line information for every row, so each element
                         // knows the line its start tag begins on.
                         var doc = XDocument.Load(xmlFilePath, LoadOptions.SetLineInfo);
@@ -1795,15 +1795,15 @@ namespace FIUReporting.Classes
                     string originalFile = OutFilePath + "\\" + Path.GetFileNameWithoutExtension(OutFilePath + "\\" + XmlFileName) + "_Schema_Errors.html";
                     File.Copy(originalFile, (OutFilePath + "\\" + ConfigurationManager.AppSettings["IsErrorBackUpEnabled"].Split('~')[1] + "\\" + shortname + "_Schema_Errors_" + timestamp + ".html"));
                 }
-                if (Directory.Exists(OutFilePath + "\\SchemaErrorExcel" + ffilename + "_files"))
+                if (Directory.Exists(OutFilePath + "\\SchemaErrorExcel" + fileTimeStamp + "_files"))
                 {
-                    Directory.Delete(OutFilePath + "\\SchemaErrorExcel" + ffilename + "_files", true);
+                    Directory.Delete(OutFilePath + "\\SchemaErrorExcel" + fileTimeStamp + "_files", true);
                 }
                 // The first Save wrote to xmlTmpPath, so a _files folder beside that copy is
-                // removed as well; its name uses ffilename.
-                if (Directory.Exists(OutFilePath + "\\New Microsoft Office Excel 97-2003 Worksheet" + ffilename + "_files"))
+                // removed as well; its name uses fileTimeStamp.
+                if (Directory.Exists(OutFilePath + "\\New Microsoft Office Excel 97-2003 Worksheet" + fileTimeStamp + "_files"))
                 {
-                    Directory.Delete(OutFilePath + "\\New Microsoft Office Excel 97-2003 Worksheet" + ffilename + "_files", true);
+                    Directory.Delete(OutFilePath + "\\New Microsoft Office Excel 97-2003 Worksheet" + fileTimeStamp + "_files", true);
                 }
             }
         }
@@ -1815,7 +1815,7 @@ namespace FIUReporting.Classes
         /// </summary>
         private void ErrorFileGen(string TempExcelPath,Excel.Workbook book)
         {            
-                System.Data.DataTable dt = ErrorDTAble(book);
+                System.Data.DataTable dt = ErrorDataTable(book);
                 // A StreamWriter without append replaces the raw list at the same path, so the
                 // backup step in finally copies the rewritten file.
                 StreamWriter writer = new StreamWriter(OutFilePath + "\\" + Path.GetFileNameWithoutExtension(OutFilePath + "\\" + XmlFileName) + "_Schema_Errors.html");
@@ -1847,11 +1847,11 @@ namespace FIUReporting.Classes
         {
             // The handles must be read while both instances are still running, before either
             // process is killed.
-            int xmlOPn = eobj.Application.Hwnd;
-            int xlsIpn = eClient.Application.Hwnd;
+            int xmlHwnd = eobj.Application.Hwnd;
+            int clientHwnd = eClient.Application.Hwnd;
             uint procID, procID1;
-            GetWindowThreadProcessId((IntPtr)xmlOPn, out procID);
-            GetWindowThreadProcessId((IntPtr)xlsIpn, out procID1);
+            GetWindowThreadProcessId((IntPtr)xmlHwnd, out procID);
+            GetWindowThreadProcessId((IntPtr)clientHwnd, out procID1);
             Process[] Ps = Process.GetProcessesByName("Excel");
             foreach (Process proc in Ps)
             {
@@ -1871,7 +1871,7 @@ namespace FIUReporting.Classes
         /// and unlike ExcelKiller it reaches any matching instance on the machine, not only the
         /// ones this class started.
         /// </summary>
-        public void Fn()
+        public void KillErrorExcelProcesses()
         {
             foreach (Process proc in System.Diagnostics.Process.GetProcesses())
             {
@@ -1886,18 +1886,18 @@ namespace FIUReporting.Classes
         }
 
         /// <summary>
-        /// Loads the mapping XML at elememt and returns the text of the first root child whose
-        /// local name equals sheetName, which the callers fill with the failing element's name.
-        /// Example: a root child &lt;Amount&gt;G&lt;/Amount&gt; with sheetName Amount gives G.
+        /// Loads the mapping XML at mappingFile and returns the text of the first root child whose
+        /// local name equals tagName, which the callers fill with the failing element's name.
+        /// Example: a root child &lt;Amount&gt;G&lt;/Amount&gt; with tagName Amount gives G.
         /// Returns an empty string when nothing matches; the file is loaded again on every call.
         /// </summary>
-        private string GetcolumnName(string elememt, string sheetName)
+        private string GetcolumnName(string mappingFile, string tagName)
         {
             string val = "";
-            XDocument doc = XDocument.Load(elememt);
+            XDocument doc = XDocument.Load(mappingFile);
             foreach (XElement xe in doc.Root.Elements())
             {
-                if (xe.Name.LocalName == sheetName)
+                if (xe.Name.LocalName == tagName)
                 {
                     val = xe.Value.ToString();
                     break;
@@ -1908,22 +1908,22 @@ namespace FIUReporting.Classes
 
         /// <summary>
         /// Two-level lookup: finds root children named parentAddress and returns the text of their
-        /// child named sheetname. Example:
+        /// child named tagName. Example:
         /// &lt;CommunicationAddress&gt;&lt;City&gt;K&lt;/City&gt;&lt;/CommunicationAddress&gt; with
-        /// sheetname City gives K. The outer loop does not stop, so a later block of the same name
+        /// tagName City gives K. The outer loop does not stop, so a later block of the same name
         /// overrides an earlier match; no match gives an empty string.
         /// </summary>
-        private string getAddressInpLpe(string element, string sheetname,string parentAddress)
+        private string getAddressInpLpe(string mappingFile, string tagName,string parentAddress)
         {
             string val = "";
-            XDocument doc = XDocument.Load(element);
+            XDocument doc = XDocument.Load(mappingFile);
             foreach (XElement xe in doc.Root.Elements())
             {
                 if (xe.Name.LocalName == parentAddress)
                 {
                     foreach (XElement r in xe.Elements())
                     {
-                        if (r.Name.LocalName == sheetname)
+                        if (r.Name.LocalName == tagName)
                         {
                             val = r.Value.ToString();
                             break;
@@ -1942,7 +1942,7 @@ namespace FIUReporting.Classes
         /// ToString and an empty cell makes that throw; an empty E, left by an unmapped row, gives
         /// an empty string.
         /// </summary>
-        private System.Data.DataTable ErrorDTAble(Excel.Workbook book)
+        private System.Data.DataTable ErrorDataTable(Excel.Workbook book)
         {
             System.Data.DataTable dT = new System.Data.DataTable();
             dT.Columns.Add("A");

@@ -74,7 +74,7 @@ namespace FIUReporting
             }
             btnGenerate.Enabled = true;
             //Closes error list windows that Excel may have left open
-            new ClsValidateXml().Fn();
+            new ClsValidateXml().KillErrorExcelProcesses();
         }
     }
 }
